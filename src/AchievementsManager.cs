@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class AchievementsManager : ManagerBase 
+{
+	public AchievementsManager() : base()
+	{
+	}
+
+	/// <summary>
+	/// Registers the day-survival achievement ids once at startup.
+	/// </summary>
+	public override void Initialize()
+	{
+		Engine.Instance.ManageriOS.RegisterAchievement ("vikingvillage.achievement.survived.days.1");
+		Engine.Instance.ManageriOS.RegisterAchievement("vikingvillage.achievement.survived.days.5");
+		Engine.Instance.ManageriOS.RegisterAchievement("vikingvillage.achievement.survived.days.10");
+	}
+
+	public override void RegisterEvents()
+	{
+		ObserveEvent (EventId.DaysSurvivedChanged);
+	}
+	         
+	public override void OnEvent(EventId eventId, GameEvent args)
+	{
+		switch (eventId)
+		{
+		case EventId.DaysSurvivedChanged:
+			HandleDaysSurvivedAchievements (args.IntValue);
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Receives the new day count carried in the DaysSurvivedChanged event.
+	/// </summary>
+	void HandleDaysSurvivedAchievements(int daysSurvived)
+	{
+	}
+}

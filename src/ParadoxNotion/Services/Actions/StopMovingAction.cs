@@ -1,0 +1,23 @@
+namespace ParadoxNotion.Services.Actions
+{
+    using UnityEngine;
+    using NodeCanvas.Framework;
+    using ParadoxNotion.Design;
+
+    /// <summary>
+    /// Make the target stop its MoveComponent
+    /// </summary>
+    [Category("Custom/Actions")]
+    public class StopMovingAction : ActionTask
+    {
+        /// <summary>
+        /// Ends with success at once after the stop request.
+        /// </summary>
+        protected override void OnExecute()
+        {
+            Entity thatEntity = this.blackboard.GetEntity();
+            EntityUtils.StopMoving(thatEntity);
+            this.EndAction(true);
+        }
+    }
+}

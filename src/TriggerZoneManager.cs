@@ -1,0 +1,111 @@
+using UnityEngine;
+
+using ES2Types;
+
+public class TriggerZoneManager : ManagerBase
+{
+	public bool IsMineCaptured = false;
+
+	// -------------------------------------------------------------------
+	public TriggerZoneManager()
+	{
+	}
+	// -------------------------------------------------------------------
+	public override void RegisterEvents()
+	{
+		ObserveEvent(EventId.TriggerZoneEntered);
+		ObserveEvent(EventId.TriggerZoneExited);
+	}
+	// -------------------------------------------------------------------
+	public override void OnEvent(EventId eventid, GameEvent args)
+	{
+		switch(eventid)
+		{
+			case EventId.TriggerZoneEntered:
+				{
+				}
+				break;
+
+			case EventId.TriggerZoneExited:
+				{
+				}
+				break;
+		}
+	}
+	// -------------------------------------------------------------------
+	public void HandleTriggerZoneEntered(bool entered, Entity triggerZoneEntity, Entity entityEntered, string triggerZoneId)
+	{
+		// Entities that are invalid or dead are ignored.
+		if (!EntityUtils.IsValidAndAlive(entityEntered))
+		{
+			return;
+		}
+
+		TeamID triggerZoneTeam = TeamID.Neutral;
+		bool isOurBase = false;
+
+		switch (triggerZoneId)
+		{
+			case "friendlyBase":
+			{
+				isOurBase = true;
+
+				triggerZoneTeam = triggerZoneEntity.TeamId;
+				break;
+			}
+
+			case "enemyBase":
+			{
+				isOurBase = true;
+
+				// Only Enemy-team entities are counted as reaching the enemy base.
+				triggerZoneTeam = TeamID.Enemy;
+				break;
+			}
+
+			case "adventureExit":
+			{
+				Context.Me.EventManager.SendEvent(EventId.EntityReachedAdventureExit, entityEntered, entered);
+				// Returns right away; this zone never raises the base event.
+				return;
+			}
+
+			case "crystalMine":
+			{
+				triggerZoneTeam = Context.Me.PlayerContextManager.LocalPlayerTeamId;
+
+				// The capture event is sent only once until Initialize or Destroy clears the flag;
+				// the entered flag and the entity's team are not checked here.
+				if (!IsMineCaptured)
+				{
+					IsMineCaptured = true;
+					Context.Me.EventManager.SendEvent(EventId.CrystalMineCaptured, true);
+				}
+
+				break;
+			}
+		}
+
+		if (isOurBase)
+		{
+			// Base zones only report entities of their own team.
+			if (entityEntered.TeamId != triggerZoneTeam)
+			{
+				return;
+			}
+
+			Context.Me.EventManager.SendEvent(EventId.EntityReachedBase, entityEntered, entered);
+		}
+	}
+	public override void Initialize()
+	{
+		IsMineCaptured = false;
+	}
+
+	public override void Destroy()
+	{
+		IsMineCaptured = false;
+		
+		base.Destroy();
+	}
+}
