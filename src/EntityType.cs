@@ -1,0 +1,8 @@
+public enum EntityType
+{
+	Character,
+	Building,
+	Item,
+	Projectile,
+	VFX,
+}

@@ -1,0 +1,5 @@
+public enum GameViewType
+{
+	TopDownView,
+	FirstPersonView,
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// Game Center achievements and leaderboard, and the App Store page.
+/// </summary>
+public class ManageriOS
+{
+	private const string APP_STORE_URL = "https://app.example/ios";
+
+	public void OpenRatingPage()
+	{
+		Application.OpenURL(APP_STORE_URL);
+	}
+
+	public void ShowAchievements()
+	{
+		Social.ShowAchievementsUI();
+	}
+
+	public void ShowLeaderBoard()
+	{
+		Social.ShowLeaderboardUI();
+	}
+
+	public bool IsATestflightBuild()
+	{
+		return Application.platform == RuntimePlatform.IPhonePlayer && Application.installMode == ApplicationInstallMode.Adhoc;
+	}
+
+	public void RegisterAchievement(string achievementId)
+	{
+		Social.ReportProgress(achievementId, 100.0, success =>
+		{
+			Debug.LogFormat("Achievement {0} reported: {1}", achievementId, success);
+		});
+	}
+}

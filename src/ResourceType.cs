@@ -1,0 +1,10 @@
+/// <summary>
+/// Stone is shown as gold.
+/// </summary>
+public enum ResourceType
+{
+	Nothing,
+	Food,
+	Wood,
+	Stone,
+}

@@ -1,0 +1,6 @@
+public enum StanceType
+{
+	DefaultWander,
+	FollowTeamLeader,
+	StandGround,
+}
