@@ -9,28 +9,41 @@ namespace Player
 	/// </summary>
 	public static class Scene
 	{
-		public static GameObject EngineGO { get; private set; }
-
 		public static void Load(string dataPath)
 		{
 			HostLoop.Reset();
 			RemoteSettings.Restart();
+			EntityFactory.ClearPool();
 			Directory.CreateDirectory(dataPath);
 			HostLoop.PersistentDataPath = dataPath;
 
-			EngineGO = new GameObject("Engine");
-			EngineGO.AddComponent<DebugEngine>();
-			EngineGO.AddComponent<AudioSource>();
-			EngineGO.AddComponent<SFXEngine>();
-			EngineGO.AddComponent<PurchaserIAP>();
-			EngineGO.AddComponent<Engine>();
+			var engineGO = new GameObject("Engine");
+			engineGO.AddComponent<DebugEngine>();
+			engineGO.AddComponent<AudioSource>();
+			engineGO.AddComponent<SFXEngine>();
+			engineGO.AddComponent<PurchaserIAP>();
+			engineGO.AddComponent<Engine>();
+
+			GameObject level = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Levels/DefaultLevel"));
+			GameObject mainMenu = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Levels/MainMenu"));
+			GameObject sceneObjects = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Levels/SceneObjects"));
 
 			var cameraContainer = new GameObject("CameraContainer");
 			var cameraGO = new GameObject("Main Camera");
 			cameraGO.transform.SetParent(cameraContainer.transform, false);
-			cameraGO.AddComponent<Camera>();
+			cameraGO.transform.position = new Vector3(0, 40, -40);
+			cameraGO.transform.rotation = Quaternion.Euler(45, 0, 0);
+			cameraGO.AddComponent<Camera>().orthographicSize = 30;
 
-			new GameObject("SceneObjectContainer").AddComponent<SceneObjectContainer>();
+			var container = new GameObject("SceneObjectContainer").AddComponent<SceneObjectContainer>();
+			container.LevelRoot = level;
+			container.MainMenuLevelRoot = mainMenu;
+			container.DefaultLevelGround = level.FindGameObject("Ground");
+			container.DefaultLevelColliders = level.FindGameObject("Colliders");
+			container.DefaultLevelEnvironment = level.FindGameObject("Environment");
+			container.DefaultLevelFinalShip = level.FindGameObject("FinalShip");
+			container.DefaultLevelCreepRoot = level.FindGameObject("CreepSpawnRoot");
+			container.Selectors = sceneObjects.FindGameObject("Selectors");
 		}
 	}
 }

@@ -52,4 +52,10 @@ public enum ComponentType
 	TimerManager,
 	TeamManager,
 	FXManager,
+	MultiplayerManager,
+	GameplayManager,
+	PlayerContextManager,
+	ResearchManager,
+	SpawnManager,
+	SelectionManager,
 }

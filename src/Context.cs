@@ -14,6 +14,12 @@ public class Context : GameComponentBase
 	public TimerManager TimerManager { get; private set; }
 	public TeamManager TeamManager { get; private set; }
 	public FXManager FXManager { get; private set; }
+	public MultiplayerManager MultiplayerManager { get; private set; }
+	public GameplayManager GameplayManager { get; private set; }
+	public PlayerContextManager PlayerContextManager { get; private set; }
+	public ResearchManager ResearchManager { get; private set; }
+	public SpawnManager SpawnManager { get; private set; }
+	public SelectionManager SelectionManager { get; private set; }
 
 	public void Create(GameObject go)
 	{
@@ -26,6 +32,12 @@ public class Context : GameComponentBase
 		TimerManager = Add<TimerManager>(ComponentType.TimerManager);
 		TeamManager = Add<TeamManager>(ComponentType.TeamManager);
 		FXManager = Add<FXManager>(ComponentType.FXManager);
+		MultiplayerManager = Add<MultiplayerManager>(ComponentType.MultiplayerManager);
+		GameplayManager = Add<GameplayManager>(ComponentType.GameplayManager);
+		PlayerContextManager = Add<PlayerContextManager>(ComponentType.PlayerContextManager);
+		ResearchManager = Add<ResearchManager>(ComponentType.ResearchManager);
+		SpawnManager = Add<SpawnManager>(ComponentType.SpawnManager);
+		SelectionManager = Add<SelectionManager>(ComponentType.SelectionManager);
 
 		Initialize();
 		RegisterEvents();

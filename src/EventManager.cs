@@ -82,6 +82,38 @@ public class EventManager : ManagerBase
 		SendEvent(eventId, args);
 	}
 
+	public void SendEvent(EventId eventId, int value)
+	{
+		GameEvent args = GetSharedEvent();
+		args.SetIntValue(value);
+		SendEvent(eventId, args);
+	}
+
+	public void SendEvent(EventId eventId, ResourceType resourceType, int value)
+	{
+		GameEvent args = GetSharedEvent();
+		args.SetResourceType(resourceType);
+		args.SetIntValue(value);
+		SendEvent(eventId, args);
+	}
+
+	public void SendEvent(EventId eventId, GameViewType gameViewType)
+	{
+		GameEvent args = GetSharedEvent();
+		args.SetGameViewType(gameViewType);
+		SendEvent(eventId, args);
+	}
+
+	/// <summary>
+	/// A payload object of its own, such as a collected item.
+	/// </summary>
+	public void SendEvent(EventId eventId, object cookie)
+	{
+		GameEvent args = GetSharedEvent();
+		args.SetCookie(cookie);
+		SendEvent(eventId, args);
+	}
+
 	/// <summary>
 	/// Sends the given payload as it is; the shared event objects of CookieManager come here.
 	/// </summary>

@@ -1,5 +1,3 @@
-using Game.Scripts.Models;
-
 public static class MultiplayerEventManager
 {
     static RaiseEventOptions eventOptions = new RaiseEventOptions();

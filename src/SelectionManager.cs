@@ -1,4 +1,3 @@
-using com.ootii.Messages;
 using DG.Tweening;
 using System.Collections.Generic;
 using UnityEngine;
@@ -267,7 +266,7 @@ public class SelectionManager : ManagerBase
                 if (this.SelectedCharacterGO != null)
                 {
                     // The character marker is only shown in top-down view.
-                    this.SelectedCharacterGO.SetActive(args.GameViewType == Context.GameViewType.TopDown && this.SelectedEntity != null);
+                    this.SelectedCharacterGO.SetActive(args.GameViewType == GameViewType.TopDownView && this.SelectedEntity != null);
                 }
             } break;
             case EventId.StanceChangeRequested:
@@ -475,7 +474,7 @@ public class SelectionManager : ManagerBase
         
         if (EntityUtils.IsValid(entity) && entity.IsSelectable() && entity.IsCharacter() && !entity.IsVillager())
         {
-            if (excludePlayer || (!excludePlayer && !entity.IsPlayer()))
+            if (excludePlayer || (!excludePlayer && !entity.IsPlayer))
             {
                 if (EntityUtils.IsEntityOnScreen(entity))
                 {

@@ -119,7 +119,21 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		public bool enabled { get; set; } = true;
+		bool enabledValue = true;
+
+		public bool enabled
+		{
+			get => enabledValue;
+			set
+			{
+				enabledValue = value;
+				OnEnabledChanged();
+			}
+		}
+
+		internal virtual void OnEnabledChanged()
+		{
+		}
 	}
 
 	/// <summary>Unity calls Awake, Start, Update and LateUpdate by name.</summary>
@@ -127,6 +141,7 @@ namespace UnityEngine
 	{
 		internal bool awoken;
 		internal bool started;
+		bool notifiedEnabled;
 
 		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
@@ -148,6 +163,27 @@ namespace UnityEngine
 				awoken = true;
 				SendMessage("Awake");
 			}
+			UpdateEnabledState();
+		}
+
+		internal override void OnEnabledChanged() => UpdateEnabledState();
+
+		/// <summary>OnEnable and OnDisable, when being enabled and active in the scene changes.</summary>
+		internal void UpdateEnabledState()
+		{
+			bool now = awoken && !destroyed && enabled && gameObject != null && !gameObject.isAsset && gameObject.activeInHierarchy;
+			if (now != notifiedEnabled)
+			{
+				notifiedEnabled = now;
+				SendMessage(now ? "OnEnable" : "OnDisable");
+			}
+		}
+
+		internal override void DestroyNow()
+		{
+			destroyed = true;
+			UpdateEnabledState();
+			base.DestroyNow();
 		}
 	}
 
@@ -176,6 +212,8 @@ namespace UnityEngine
 		}
 
 		public Transform transform => (Transform)components[0];
+
+		public int layer { get; set; }
 
 		/// <summary>UI objects carry a RectTransform as their transform.</summary>
 		internal RectTransform UseRectTransform()
@@ -225,6 +263,13 @@ namespace UnityEngine
 			if (value && !isAsset && activeInHierarchy)
 			{
 				AwakenHierarchy();
+			}
+			else if (!isAsset)
+			{
+				foreach (var c in AllComponents())
+				{
+					(c as MonoBehaviour)?.UpdateEnabledState();
+				}
 			}
 		}
 
@@ -331,11 +376,12 @@ namespace UnityEngine
 			{
 				child.gameObject.DestroyNow();
 			}
+			destroyed = true;
 			foreach (var c in components)
 			{
 				c.destroyed = true;
+				(c as MonoBehaviour)?.UpdateEnabledState();
 			}
-			destroyed = true;
 			transform.SetParent(null);
 			HostLoop.roots.Remove(this);
 		}
@@ -552,6 +598,17 @@ namespace UnityEngine
 			Vector3 local = Quaternion.Inverse(rotation) * (p - position);
 			Vector3 s = lossyScale;
 			return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
+		}
+
+		public void Translate(Vector3 translation) => position += rotation * translation;
+
+		public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
+
+		public Vector3 InverseTransformVector(Vector3 v)
+		{
+			Vector3 local = Quaternion.Inverse(rotation) * v;
+			Vector3 s = lossyScale;
+			return new Vector3(local.x / s.x, local.y / s.y, local.z / s.z);
 		}
 
 		public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);

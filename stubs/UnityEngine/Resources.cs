@@ -81,7 +81,7 @@ namespace UnityEngine
 
 	/// <summary>
 	/// Reads a layout: one object a line, two spaces of indent a level,
-	/// <c>NAME [Component ...] [pos=X,Y,Z] [rot=X,Y,Z] [inactive] [Component.member=value ...]</c>.
+	/// <c>NAME [Component ...] [pos=X,Y,Z] [rot=X,Y,Z] [layer=NAME] [inactive] [Component.member=value ...]</c>.
 	/// </summary>
 	public static class Layout
 	{
@@ -183,6 +183,10 @@ namespace UnityEngine
 				if (key == "pos")
 				{
 					go.transform.localPosition = ParseVector(value);
+				}
+				else if (key == "layer")
+				{
+					go.layer = LayerMask.NameToLayer(value);
 				}
 				else if (key == "rot")
 				{

@@ -1,11 +1,7 @@
-using AI;
 using DG.Tweening;
-using Enums;
 using FlowCanvas;
 using FlowCanvas.Nodes;
 using ParadoxNotion.Design;
-using UI;
-using UI.InGame;
 using UnityEngine;
 
 namespace FlowCanvas.Nodes

@@ -1,4 +1,3 @@
-using Game.Scripts.UIMultiplayer.Scoreboard;
 using UnityEngine;
 
 namespace Game.Scripts.Managers {

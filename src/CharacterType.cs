@@ -1,0 +1,8 @@
+public enum CharacterType
+{
+	Nothing,
+	Villager,
+	Warrior,
+	Monster,
+	BountyHunter,
+}

@@ -1,0 +1,6 @@
+public enum GameLevelType
+{
+	DefaultSquare,
+	GeneratedOffline,
+	GeneratedRuntime,
+}

@@ -1,0 +1,15 @@
+public enum GameMode
+{
+	Zen,
+	Infinite,
+	NoResource,
+	BuildShip,
+	QuickSurvival,
+	Campaign,
+	Adventure,
+	RogueLite,
+	TowerRush,
+	VillageVsVillageAI,
+	SameDevice1v1,
+	FixedDays,
+}

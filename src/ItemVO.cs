@@ -1,0 +1,13 @@
+/// <summary>
+/// A collectible item. Name and Description are string keys; Description takes the buff.
+/// </summary>
+public class ItemVO : BaseVO
+{
+	public string Prefab { get; set; }
+	public string Sprite { get; set; }
+	public string Name { get; set; }
+	public string Description { get; set; }
+	public bool IsConsumable { get; set; }
+	public int MaxStack { get; set; }
+	public float BuffValue { get; set; }
+}

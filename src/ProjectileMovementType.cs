@@ -1,0 +1,5 @@
+public enum ProjectileMovementType
+{
+	Linear,
+	Arc,
+}

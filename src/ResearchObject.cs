@@ -1,0 +1,6 @@
+/// <summary>
+/// One research kept by a ResearchComponent.
+/// </summary>
+public class ResearchObject
+{
+}

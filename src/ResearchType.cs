@@ -1,0 +1,7 @@
+public enum ResearchType
+{
+	Nothing,
+	IncreaseUnitHealth,
+	IncreaseUnitSpeed,
+	IncreaseBuildingHitPoints,
+}

@@ -1,0 +1,109 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class EntityTests
+	{
+		static SpawnManager Spawn => Context.Me.SpawnManager;
+
+		static void StartWorld()
+		{
+			TestGame.Start();
+			Context.Me.GameplayManager.SetGameMode(GameMode.FixedDays);
+			Context.Me.PlayerContextManager.CreatePlayerContexts();
+		}
+
+		static float Health(Entity e) => e.Get<HealthComponent>(ComponentType.HealthComponent).CurHealth;
+
+		[Fact]
+		public void HostileWarriorsWalkToEachOtherFightAndTheLoserIsCleanedUp()
+		{
+			StartWorld();
+			Entity friend = Spawn.SpawnCharacter("charWarrior", new Vector3(0, 0, 0), TeamID.Friendly);
+			Entity enemy = Spawn.SpawnCharacter("charEnemyWarrior", new Vector3(8, 0, 0), TeamID.Enemy);
+			int died = 0;
+			Context.Me.EventManager.RegisterObserver(EventId.EntityDied, (id, args) => died++);
+
+			TestGame.Run("wait 1");
+			Assert.True((friend.Position - enemy.Position).magnitude < 6f);
+
+			for (int i = 0; i < 100 && died == 0; i++)
+			{
+				TestGame.Run("wait 0.2");
+			}
+			Assert.Equal(1, died);
+			Entity loser = EntityUtils.IsValid(friend) ? enemy : friend;
+			Entity winner = loser == friend ? enemy : friend;
+			Assert.False(loser.IsActive);
+			Assert.True(Health(winner) < winner.Get<HealthComponent>(ComponentType.HealthComponent).MaxHealth);
+			// The body lies for the row's cleanup time, then goes back to the pool.
+			Assert.True(loser.GO.activeSelf);
+			TestGame.Run("wait 3.5");
+			Assert.False(loser.GO.activeSelf);
+			Assert.DoesNotContain(loser, Context.Me.TeamManager.GetTeam(loser.TeamId).EntityList);
+		}
+	
+
+		[Fact]
+		public void AnArcherAndATurretHitTheirTargetsWithProjectiles()
+		{
+			StartWorld();
+			int projectiles = 0;
+			Context.Me.EventManager.RegisterObserver(EventId.EntityInitialized, (id, args) => projectiles += EntityType.Projectile == args.Entity.EntityType ? 1 : 0);
+			Entity archer = Spawn.SpawnCharacter("charArcherWoman", new Vector3(0, 0, 0), TeamID.Friendly);
+			Entity turret = Spawn.SpawnBuilding("buildingTurret", new Vector3(0, 0, 20), TeamID.Friendly);
+			Entity target = Spawn.SpawnCharacter("charEnemyWarrior", new Vector3(8, 0, 6), TeamID.Enemy);
+			Entity targetOfTurret = Spawn.SpawnBuilding("buildingEnemyTower", new Vector3(0, 0, 30), TeamID.Enemy);
+
+			TestGame.Run("wait 3");
+
+			Assert.True(projectiles >= 2);
+			Assert.True(Health(target) < 90 || !target.IsActive);
+			Assert.True(Health(targetOfTurret) < 400);
+		}
+
+		[Fact]
+		public void AUnitWithALifeSpanExpiresAndAnUnknownUidMakesNoEntity()
+		{
+			StartWorld();
+			Entity skeleton = Spawn.SpawnCharacter("charSkeleton", new Vector3(50, 0, 50), TeamID.Friendly);
+			TestGame.Run("wait 19");
+			Assert.True(skeleton.IsActive);
+			TestGame.Run("wait 2");
+			Assert.False(skeleton.IsActive);
+
+			Assert.Null(BaseVO.GetVO<EntityVO>("charNobody"));
+			Assert.Null(EntityFactory.CreateEntity("charNobody", EntityType.Character, TeamID.Friendly, Vector3.zero, Quaternion.identity));
+		}
+
+		[Fact]
+		public void TheHerosPetIsSpawnedWithItAndFollowsIt()
+		{
+			StartWorld();
+			Entity hero = Spawn.SpawnCharacter("charPlayer", new Vector3(0, 0, 0), TeamID.Friendly);
+			Entity pet = hero.Get<PetOwnerComponent>(ComponentType.PetOwnerComponent).PetEntity;
+			Assert.Equal("charPetWolf", pet.TypeId);
+			Assert.Equal(hero, pet.Get<PetFollowerComponent>(ComponentType.PetFollowerComponent).PetOwnerEntity);
+
+			EntityUtils.SetManualDestination(hero, new Vector3(30, 0, 0));
+			TestGame.Run("wait 10");
+			Assert.True((pet.Position - hero.Position).magnitude < 8f);
+		}
+
+		[Fact]
+		public void AVillagerGathersWoodAndTheTeamsWoodRises()
+		{
+			StartWorld();
+			var resources = Context.Me.PlayerContextManager.GetMainPlayer().ResourceManager;
+			int woodBefore = resources.GetResourceAmount(ResourceType.Wood);
+			Spawn.SpawnBuilding("buildingLumberMill", new Vector3(0, 0, 0), TeamID.Friendly);
+			Spawn.SpawnBuilding("buildingTree", new Vector3(8, 0, 0), TeamID.Friendly);
+			Spawn.SpawnCharacter("charVillager", new Vector3(2, 0, 2), TeamID.Friendly);
+
+			TestGame.Run("wait 30");
+
+			Assert.True(resources.GetResourceAmount(ResourceType.Wood) > woodBefore);
+		}
+	}
+}
