@@ -28,12 +28,7 @@ namespace Player
 			GameObject mainMenu = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Levels/MainMenu"));
 			GameObject sceneObjects = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Levels/SceneObjects"));
 
-			var cameraContainer = new GameObject("CameraContainer");
-			var cameraGO = new GameObject("Main Camera");
-			cameraGO.transform.SetParent(cameraContainer.transform, false);
-			cameraGO.transform.position = new Vector3(0, 40, -40);
-			cameraGO.transform.rotation = Quaternion.Euler(45, 0, 0);
-			cameraGO.AddComponent<Camera>().orthographicSize = 30;
+			Object.Instantiate(Resources.Load<GameObject>("Prefabs/Levels/CameraContainer")).name = "CameraContainer";
 
 			var container = new GameObject("SceneObjectContainer").AddComponent<SceneObjectContainer>();
 			container.LevelRoot = level;
@@ -44,6 +39,9 @@ namespace Player
 			container.DefaultLevelFinalShip = level.FindGameObject("FinalShip");
 			container.DefaultLevelCreepRoot = level.FindGameObject("CreepSpawnRoot");
 			container.Selectors = sceneObjects.FindGameObject("Selectors");
+			container.SkyCylinder = sceneObjects.FindGameObject("SkyCylinder");
+			container.Light = sceneObjects.FindGameObject("Sun");
+			container.EverLoopController = sceneObjects.FindGameObject("EverLoopController");
 		}
 	}
 }

@@ -122,6 +122,11 @@ public class CapturableComponent : EntityComponentBase {
         if (IsCaptured)
             return;
 
+        // Only the kind of unit the zone is for changes sides.
+        CharacterComponent character = Entity.Get<CharacterComponent>(ComponentType.CharacterComponent);
+        if (character == null || character.CharacterType != type)
+            return;
+
         // full health on hire
         Entity.Get<HealthComponent>(ComponentType.HealthComponent).SetCurHealth (Entity.Get<HealthComponent>(ComponentType.HealthComponent).MaxHealth);
         Utils.SwitchToTeam (Context.Me.PlayerContextManager.LocalPlayerTeamId, Entity);

@@ -20,6 +20,24 @@ public class Context : GameComponentBase
 	public ResearchManager ResearchManager { get; private set; }
 	public SpawnManager SpawnManager { get; private set; }
 	public SelectionManager SelectionManager { get; private set; }
+	public LevelManager LevelManager { get; private set; }
+	public DayNightManager DayNightManager { get; private set; }
+	public CreepManager CreepManager { get; private set; }
+	public StatsManager StatsManager { get; private set; }
+	public CameraManager CameraManager { get; private set; }
+	public PauseManager PauseManager { get; private set; }
+	public TriggerZoneManager TriggerZoneManager { get; private set; }
+	public AchievementsManager AchievementsManager { get; private set; }
+	public AIBrainManager AIBrainManager { get; private set; }
+	public DebugManager DebugManager { get; private set; }
+
+	/// <summary>
+	/// A match is being played, rather than the main menu shown.
+	/// </summary>
+	public bool IsGameActive
+	{
+		get { return GameplayManager != null && GameplayManager.HasGameStarted(); }
+	}
 
 	public void Create(GameObject go)
 	{
@@ -38,6 +56,16 @@ public class Context : GameComponentBase
 		ResearchManager = Add<ResearchManager>(ComponentType.ResearchManager);
 		SpawnManager = Add<SpawnManager>(ComponentType.SpawnManager);
 		SelectionManager = Add<SelectionManager>(ComponentType.SelectionManager);
+		LevelManager = Add<LevelManager>(ComponentType.LevelManager);
+		DayNightManager = Add<DayNightManager>(ComponentType.DayNightManager);
+		CreepManager = Add<CreepManager>(ComponentType.CreepManager);
+		StatsManager = Add<StatsManager>(ComponentType.StatsManager);
+		CameraManager = Add<CameraManager>(ComponentType.CameraManager);
+		PauseManager = Add<PauseManager>(ComponentType.PauseManager);
+		TriggerZoneManager = Add<TriggerZoneManager>(ComponentType.TriggerZoneManager);
+		AchievementsManager = Add<AchievementsManager>(ComponentType.AchievementsManager);
+		AIBrainManager = Add<AIBrainManager>(ComponentType.AIBrainManager);
+		DebugManager = Add<DebugManager>(ComponentType.DebugManager);
 
 		Initialize();
 		RegisterEvents();

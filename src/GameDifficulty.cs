@@ -1,6 +1,9 @@
-public enum GameDifficulty
+namespace Shared
 {
-	Easy,
-	Normal,
-	Hard,
+	public enum GameDifficulty
+	{
+		Easy,
+		Normal,
+		Hard,
+	}
 }

@@ -1,15 +1,18 @@
-public enum GameMode
+namespace Shared
 {
-	Zen,
-	Infinite,
-	NoResource,
-	BuildShip,
-	QuickSurvival,
-	Campaign,
-	Adventure,
-	RogueLite,
-	TowerRush,
-	VillageVsVillageAI,
-	SameDevice1v1,
-	FixedDays,
+	public enum GameMode
+	{
+		Zen,
+		Infinite,
+		NoResource,
+		BuildShip,
+		QuickSurvival,
+		Campaign,
+		Adventure,
+		RogueLite,
+		TowerRush,
+		VillageVsVillageAI,
+		SameDevice1v1,
+		FixedDays,
+	}
 }

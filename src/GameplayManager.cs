@@ -1,3 +1,4 @@
+using Shared;
 using UnityEngine;
 
 /// <summary>
@@ -20,6 +21,15 @@ public class GameplayManager : ManagerBase
 	/// Days survived; the first day is day 0.
 	/// </summary>
 	public int Days { get; private set; }
+
+	/// <summary>
+	/// The classic mode stands until the player picks one; the managers that run in the main menu
+	/// read it.
+	/// </summary>
+	public override void Initialize()
+	{
+		SetGameMode(GameMode.FixedDays);
+	}
 
 	public override void RegisterEvents()
 	{

@@ -18,10 +18,15 @@ public class PlayerContextManager : ManagerBase
 	/// </summary>
 	public string SelectedPlayerId { get; set; }
 
+	/// <summary>
+	/// The players exist from the start: the main menu's camera already looks for the main
+	/// player's hero. Each new match makes them anew.
+	/// </summary>
 	public override void Initialize()
 	{
 		LocalPlayerTeamId = TeamID.Friendly;
 		LocalPlayerEnemyTeamId = TeamID.Enemy;
+		CreatePlayerContexts();
 	}
 
 	/// <summary>

@@ -1,5 +1,3 @@
-using com.ootii.Messages;
-using ES2Types;
 using System;
 using System.IO;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ES2Types;
 
 public class TriggerZoneManager : ManagerBase
 {

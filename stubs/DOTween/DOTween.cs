@@ -340,6 +340,9 @@ namespace DG.Tweening
 		public static Tweener DOFade(this AudioSource target, float endValue, float duration) =>
 			DOTween.Run(new Tweener(target, () => target.volume, v => target.volume = v, endValue, duration));
 
+		public static Tweener DOOrthoSize(this Camera target, float endValue, float duration) =>
+			DOTween.Run(new Tweener(target, () => target.orthographicSize, v => target.orthographicSize = v, endValue, duration));
+
 		public static Tweener DOMoveY(this Transform target, float endValue, float duration) =>
 			DOTween.Run(new Tweener(target, () => target.position.y,
 				v => target.position = new Vector3(target.position.x, v, target.position.z), endValue, duration));

@@ -49,3 +49,78 @@ public static class ES2
 		File.WriteAllText(path, JsonSerializer.Serialize(values));
 	}
 }
+
+/// <summary>Writes values one after another into a file; Save commits them.</summary>
+public class ES2Writer : System.IDisposable
+{
+	readonly string path;
+	readonly MemoryStream buffer = new MemoryStream();
+
+	/// <summary>The underlying writer.</summary>
+	public BinaryWriter writer { get; }
+
+	ES2Writer(string path)
+	{
+		this.path = path;
+		writer = new BinaryWriter(buffer);
+	}
+
+	public static ES2Writer Create(string identifier) =>
+		new ES2Writer(Path.IsPathRooted(identifier) ? identifier : Path.Combine(Application.persistentDataPath, identifier));
+
+	public void Write<T>(T value)
+	{
+		writer.Write(typeof(T).Name);
+		switch (value)
+		{
+			case string s: writer.Write(s); break;
+			case int i: writer.Write(i); break;
+			case float f: writer.Write(f); break;
+			case bool b: writer.Write(b); break;
+			case Vector3 v: writer.Write(v.x); writer.Write(v.y); writer.Write(v.z); break;
+			default: throw new System.NotSupportedException("ES2Writer: " + typeof(T).Name);
+		}
+	}
+
+	public void Save(bool checkForOverwrite)
+	{
+		writer.Flush();
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		File.WriteAllBytes(path, buffer.ToArray());
+	}
+
+	public void Dispose() => writer.Dispose();
+}
+
+/// <summary>Reads back, in the same order, what an ES2Writer wrote; a missing or corrupt file throws.</summary>
+public class ES2Reader : System.IDisposable
+{
+	readonly BinaryReader reader;
+
+	ES2Reader(string path)
+	{
+		reader = new BinaryReader(new MemoryStream(File.ReadAllBytes(path)));
+	}
+
+	public static ES2Reader Create(string identifier) =>
+		new ES2Reader(Path.IsPathRooted(identifier) ? identifier : Path.Combine(Application.persistentDataPath, identifier));
+
+	public T Read<T>()
+	{
+		string type = reader.ReadString();
+		if (type != typeof(T).Name)
+		{
+			throw new InvalidDataException("ES2Reader: expected " + typeof(T).Name + ", found " + type);
+		}
+		object value;
+		if (typeof(T) == typeof(string)) value = reader.ReadString();
+		else if (typeof(T) == typeof(int)) value = reader.ReadInt32();
+		else if (typeof(T) == typeof(float)) value = reader.ReadSingle();
+		else if (typeof(T) == typeof(bool)) value = reader.ReadBoolean();
+		else if (typeof(T) == typeof(Vector3)) value = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+		else throw new System.NotSupportedException("ES2Reader: " + typeof(T).Name);
+		return (T)value;
+	}
+
+	public void Dispose() => reader.Dispose();
+}

@@ -232,6 +232,7 @@ namespace UnityEngine
 		public const float Deg2Rad = (float)(Math.PI / 180.0);
 		public const float Rad2Deg = (float)(180.0 / Math.PI);
 		public const float Infinity = float.PositiveInfinity;
+		public const float PI = (float)Math.PI;
 
 		public static float Abs(float f) => Math.Abs(f);
 		public static int Min(int a, int b) => Math.Min(a, b);
@@ -239,6 +240,8 @@ namespace UnityEngine
 		public static int Max(int a, int b) => Math.Max(a, b);
 		public static float Max(float a, float b) => Math.Max(a, b);
 		public static float Sqrt(float f) => (float)Math.Sqrt(f);
+		public static float Sin(float f) => (float)Math.Sin(f);
+		public static float Cos(float f) => (float)Math.Cos(f);
 		public static float Sign(float f) => f >= 0f ? 1f : -1f;
 		public static float Clamp(float v, float min, float max) => v < min ? min : (v > max ? max : v);
 		public static int Clamp(int v, int min, int max) => v < min ? min : (v > max ? max : v);

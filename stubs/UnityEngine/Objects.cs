@@ -602,6 +602,8 @@ namespace UnityEngine
 
 		public void Translate(Vector3 translation) => position += rotation * translation;
 
+		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
+
 		public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
 
 		public Vector3 InverseTransformVector(Vector3 v)

@@ -236,12 +236,26 @@ namespace UnityEngine
 		{
 			if (!componentTypes.TryGetValue(name, out var type))
 			{
-				type = AppDomain.CurrentDomain.GetAssemblies()
-					.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
-					.FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
+				type = FindType(name);
+				if (type == null)
+				{
+					// The game's assembly may not be loaded yet.
+					foreach (var dll in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+					{
+						try { Assembly.LoadFrom(dll); } catch (BadImageFormatException) { }
+					}
+					type = FindType(name);
+				}
 				componentTypes[name] = type ?? throw new ArgumentException("Layout: unknown component " + name);
 			}
 			return type;
+		}
+
+		static Type FindType(string name)
+		{
+			return AppDomain.CurrentDomain.GetAssemblies()
+				.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
+				.FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
 		}
 
 		static void SetMember(object target, string member, string value)

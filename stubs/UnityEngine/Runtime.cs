@@ -209,7 +209,7 @@ namespace UnityEngine
 	{
 	}
 
-	public class Material : Object
+	public partial class Material : Object
 	{
 	}
 

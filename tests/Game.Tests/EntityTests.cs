@@ -1,3 +1,4 @@
+using Shared;
 using UnityEngine;
 using Xunit;
 
@@ -10,8 +11,8 @@ namespace Game.Tests
 		static void StartWorld()
 		{
 			TestGame.Start();
-			Context.Me.GameplayManager.SetGameMode(GameMode.FixedDays);
-			Context.Me.PlayerContextManager.CreatePlayerContexts();
+			Context.Me.GameplayManager.SetGameMode(GameMode.Zen);
+			Context.Me.EventManager.SendEvent(EventId.UIStartNewGameClicked);
 		}
 
 		static float Health(Entity e) => e.Get<HealthComponent>(ComponentType.HealthComponent).CurHealth;
