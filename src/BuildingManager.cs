@@ -4,7 +4,7 @@ using UnityEngine;
 /// A player's buildings: building on the empty sites of the town, upgrading, and training
 /// villagers and warriors at the town center and the barracks.
 /// </summary>
-public class BuildingManager : ManagerBase
+public class BuildingManager : ManagerBase, ISaveable
 {
 	public const string BUILDING_SITE_ID = "buildingSite";
 	private const string VILLAGER_ID = "charVillager";
@@ -173,5 +173,51 @@ public class BuildingManager : ManagerBase
 			}
 		}
 		return null;
+	}
+
+	/// <summary>
+	/// The team's buildings, sites included, and its villagers and warriors; the hero is the
+	/// player manager's.
+	/// </summary>
+	private bool IsSaved(Entity entity)
+	{
+		return EntityUtils.IsValidAndAlive(entity) && !EntityUtils.IsPlayer(entity) &&
+			(EntityUtils.IsBuilding(entity) || EntityUtils.IsVillager(entity) || EntityUtils.IsWarrior(entity));
+	}
+
+	public void Load(ES2Reader reader)
+	{
+		int count = reader.Read<int>();
+		for (int i = 0; i < count; i++)
+		{
+			string typeId = reader.Read<string>();
+			bool isBuilding = reader.Read<bool>();
+			Vector3 pos = reader.Read<Vector3>();
+			float health = reader.Read<float>();
+			int level = reader.Read<int>();
+			Entity entity = isBuilding
+				? Context.Me.SpawnManager.SpawnBuilding(typeId, pos, 0f, typeId == BUILDING_SITE_ID, TeamId)
+				: Context.Me.SpawnManager.SpawnCharacter(typeId, pos, TeamId);
+			entity.Get<HealthComponent>(ComponentType.HealthComponent).SetCurHealth(health);
+			if (isBuilding)
+			{
+				entity.Get<BuildingComponent>(ComponentType.BuildingComponent).SetLevelNumber(level);
+			}
+		}
+	}
+
+	public void Save(ES2Writer writer)
+	{
+		System.Collections.Generic.List<Entity> entities = Context.Me.TeamManager.GetTeam(TeamId).EntityList.FindAll(IsSaved);
+		writer.Write<int>(entities.Count);
+		foreach (Entity entity in entities)
+		{
+			bool isBuilding = EntityUtils.IsBuilding(entity);
+			writer.Write<string>(entity.TypeId);
+			writer.Write<bool>(isBuilding);
+			writer.Write<Vector3>(entity.Position);
+			writer.Write<float>(entity.Get<HealthComponent>(ComponentType.HealthComponent).CurHealth);
+			writer.Write<int>(isBuilding ? entity.Get<BuildingComponent>(ComponentType.BuildingComponent).LevelNumber : 0);
+		}
 	}
 }

@@ -68,4 +68,9 @@ public enum ComponentType
 	AchievementsManager,
 	AIBrainManager,
 	DebugManager,
+	EnemyWaveManager,
+	GameModeHelperManager,
+	FinalShipManager,
+	TutorialManager,
+	SaveGameManager,
 }

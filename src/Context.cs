@@ -30,6 +30,11 @@ public class Context : GameComponentBase
 	public AchievementsManager AchievementsManager { get; private set; }
 	public AIBrainManager AIBrainManager { get; private set; }
 	public DebugManager DebugManager { get; private set; }
+	public EnemyWaveManager EnemyWaveManager { get; private set; }
+	public GameModeHelperManager GameModeHelperManager { get; private set; }
+	public FinalShipManager FinalShipManager { get; private set; }
+	public TutorialManager TutorialManager { get; private set; }
+	public SaveGameManager SaveGameManager { get; private set; }
 
 	/// <summary>
 	/// A match is being played, rather than the main menu shown.
@@ -66,10 +71,27 @@ public class Context : GameComponentBase
 		AchievementsManager = Add<AchievementsManager>(ComponentType.AchievementsManager);
 		AIBrainManager = Add<AIBrainManager>(ComponentType.AIBrainManager);
 		DebugManager = Add<DebugManager>(ComponentType.DebugManager);
+		EnemyWaveManager = Add<EnemyWaveManager>(ComponentType.EnemyWaveManager);
+		GameModeHelperManager = Add<GameModeHelperManager>(ComponentType.GameModeHelperManager);
+		FinalShipManager = Add<FinalShipManager>(ComponentType.FinalShipManager);
+		TutorialManager = Add<TutorialManager>(ComponentType.TutorialManager);
+		SaveGameManager = Add<SaveGameManager>(ComponentType.SaveGameManager);
 
 		Initialize();
 		RegisterEvents();
 
+		EventManager.SendEvent(EventId.AllManagersInitialized);
+	}
+
+	/// <summary>
+	/// Back to the state at launch, without reloading the scene.
+	/// </summary>
+	public void ResetManagers()
+	{
+		Destroy();
+		EntityFactory.ClearPool();
+		Initialize();
+		RegisterEvents();
 		EventManager.SendEvent(EventId.AllManagersInitialized);
 	}
 }

@@ -114,10 +114,18 @@ public class EntityFactory
 	}
 
 	/// <summary>
-	/// Forgets the pooled entities when the scene is unloaded.
+	/// Drops the pooled entities when the scene is unloaded or the managers start again, since
+	/// their components no longer observe anything.
 	/// </summary>
 	public static void ClearPool()
 	{
+		foreach (Stack<Entity> free in pool.Values)
+		{
+			foreach (Entity entity in free)
+			{
+				Object.Destroy(entity.GO);
+			}
+		}
 		pool.Clear();
 		EntityDictionary.Clear();
 	}

@@ -89,6 +89,22 @@ public class EventManager : ManagerBase
 		SendEvent(eventId, args);
 	}
 
+	public void SendEvent(EventId eventId, int value, float floatValue)
+	{
+		GameEvent args = GetSharedEvent();
+		args.SetIntValue(value);
+		args.SetFloatValue(floatValue);
+		SendEvent(eventId, args);
+	}
+
+	public void SendEvent(EventId eventId, string value, bool boolValue)
+	{
+		GameEvent args = GetSharedEvent();
+		args.SetStringValue(value);
+		args.SetBoolValue(boolValue);
+		SendEvent(eventId, args);
+	}
+
 	public void SendEvent(EventId eventId, ResourceType resourceType, int value)
 	{
 		GameEvent args = GetSharedEvent();

@@ -85,7 +85,8 @@ public abstract class GameComponentBase
 	}
 
 	/// <summary>
-	/// Destroys the added components and stops observing events.
+	/// Clears the added components' data and stops observing events; Initialize and
+	/// RegisterEvents start them again.
 	/// </summary>
 	public virtual void Destroy()
 	{
@@ -93,7 +94,6 @@ public abstract class GameComponentBase
 		{
 			components[i].Destroy();
 		}
-		components.Clear();
 
 		if (Context.Me != null && Context.Me.EventManager != null)
 		{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// The items a player has collected, stacked up to each item's MaxStack.
 /// </summary>
-public class ItemCollectibleManager : ManagerBase
+public class ItemCollectibleManager : ManagerBase, ISaveable
 {
 	private readonly Dictionary<string, CollectibleItem> items = new Dictionary<string, CollectibleItem>();
 
@@ -56,5 +56,29 @@ public class ItemCollectibleManager : ManagerBase
 	{
 		items.Clear();
 		base.Destroy();
+	}
+
+	public void Load(ES2Reader reader)
+	{
+		items.Clear();
+		int count = reader.Read<int>();
+		for (int i = 0; i < count; i++)
+		{
+			ItemVO vo = BaseVO.GetVO<ItemVO>(reader.Read<string>());
+			CollectibleItem item = new CollectibleItem(vo);
+			item.Num = reader.Read<int>();
+			items.Add(vo.Id, item);
+			Context.Me.EventManager.SendEvent(EventId.CollectibleItemCollected, (object)item);
+		}
+	}
+
+	public void Save(ES2Writer writer)
+	{
+		writer.Write<int>(items.Count);
+		foreach (CollectibleItem item in items.Values)
+		{
+			writer.Write<string>(item.ItemId);
+			writer.Write<int>(item.Num);
+		}
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// A player's hero: spawned when the match starts, respawned a while after it dies, and swapped
 /// for another hero chosen during the match.
 /// </summary>
-public class PlayerManager : ManagerBase
+public class PlayerManager : ManagerBase, ISaveable
 {
 	/// <summary>
 	/// The hero's slot in the HUD's character buttons.
@@ -120,5 +120,39 @@ public class PlayerManager : ManagerBase
 		{
 			SetPlayer(player);
 		}
+	}
+
+	/// <summary>
+	/// The hero comes back where it stood, with its health; a dead one keeps waiting to respawn.
+	/// </summary>
+	public void Load(ES2Reader reader)
+	{
+		PlayerId = reader.Read<string>();
+		bool isAlive = reader.Read<bool>();
+		if (isAlive)
+		{
+			Vector3 pos = reader.Read<Vector3>();
+			float health = reader.Read<float>();
+			Entity player = Context.Me.SpawnManager.SpawnCharacter(PlayerId, pos, TeamId, (int)NetworkInfoType.SpawnPlayer, null);
+			if (player != null)
+			{
+				player.Get<HealthComponent>(ComponentType.HealthComponent).SetCurHealth(health);
+				SetPlayer(player);
+			}
+		}
+		respawnTimer = reader.Read<float>();
+	}
+
+	public void Save(ES2Writer writer)
+	{
+		writer.Write<string>(PlayerId ?? string.Empty);
+		bool isAlive = EntityUtils.IsValidAndAlive(Player);
+		writer.Write<bool>(isAlive);
+		if (isAlive)
+		{
+			writer.Write<Vector3>(Player.Position);
+			writer.Write<float>(Player.Get<HealthComponent>(ComponentType.HealthComponent).CurHealth);
+		}
+		writer.Write<float>(respawnTimer);
 	}
 }

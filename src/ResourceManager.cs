@@ -6,7 +6,7 @@ using UnityEngine;
 /// A player's food, wood and gold (stone), each held up to its maximum. Costs are CostVO ids.
 /// In a mode without limited resources everything is affordable and nothing is spent.
 /// </summary>
-public class ResourceManager : ManagerBase
+public class ResourceManager : ManagerBase, ISaveable
 {
 	private readonly Dictionary<ResourceType, int> amounts = new Dictionary<ResourceType, int>();
 	private PlayerContext playerContext;
@@ -220,5 +220,22 @@ public class ResourceManager : ManagerBase
 	{
 		GameModeBase gameMode = Context.Me.GameplayManager.GameModeObject;
 		return gameMode != null && gameMode.Mode == mode;
+	}
+
+	public void Load(ES2Reader reader)
+	{
+		foreach (ResourceType type in new[] { ResourceType.Food, ResourceType.Wood, ResourceType.Stone })
+		{
+			amounts[type] = reader.Read<int>();
+			SendAmountChanged(type);
+		}
+	}
+
+	public void Save(ES2Writer writer)
+	{
+		foreach (ResourceType type in new[] { ResourceType.Food, ResourceType.Wood, ResourceType.Stone })
+		{
+			writer.Write<int>(amounts[type]);
+		}
 	}
 }
