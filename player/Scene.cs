@@ -30,6 +30,8 @@ namespace Player
 
 			Object.Instantiate(Resources.Load<GameObject>("Prefabs/Levels/CameraContainer")).name = "CameraContainer";
 
+			new GameObject("Canvas");
+
 			var container = new GameObject("SceneObjectContainer").AddComponent<SceneObjectContainer>();
 			container.LevelRoot = level;
 			container.MainMenuLevelRoot = mainMenu;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +7,12 @@ using UnityEngine;
 /// </summary>
 public class Context : GameComponentBase
 {
+	private const string CANVAS_NAME = "Canvas";
+	private const string VIEW_PATH = "Prefabs/UI/";
+
+	private readonly List<ScreenControllerBase> screens = new List<ScreenControllerBase>();
+	private GameObject canvasGO;
+
 	public static Context Me { get; private set; }
 
 	public EventManager EventManager { get; private set; }
@@ -77,10 +84,127 @@ public class Context : GameComponentBase
 		TutorialManager = Add<TutorialManager>(ComponentType.TutorialManager);
 		SaveGameManager = Add<SaveGameManager>(ComponentType.SaveGameManager);
 
+		canvasGO = GameObject.Find(CANVAS_NAME);
+		StartMenu = AddScreen<ScreenStartMenuController>("ScreenStartMenu");
+		GameHUD = AddScreen<ScreenGameHUDController>("ScreenGameHUD");
+		ResourceHUD = AddScreen<ScreenResourceHUDController>("ScreenResourceHUD");
+		AddScreen<ScreenHealthBarController>("ScreenHealthBar");
+		MainBuild = AddScreen<PopupMainBuildController>("PopupMainBuild");
+		AddScreen<PopupSingleMultiplayerController>("PopupSingleMultiplayer");
+		AddScreen<PopupNewGameController>("PopupNewGame");
+		AddScreen<PopupChooseCharacterController>("PopupChooseCharacter");
+		AddScreen<PopupMultiplayerConnectionController>("PopupMultiplayerConnection");
+		AddScreen<PopupBuildingCreateController>("PopupBuildingCreate");
+		AddScreen<PopupStatueController>("PopupStatue");
+		AddScreen<PopupItemsController>("PopupItems");
+		AddScreen<PopupGamePauseController>("PopupGamePause");
+		AddScreen<PopupInfoController>("PopupInfo");
+		AddScreen<PopupGameOverController>("PopupGameOver");
+		AddScreen<PopupLanguageController>("PopupLanguage");
+		AddScreen<PopupOptionsController>("PopupOptions");
+		AddScreen<PopupSupportController>("PopupSupport");
+		AddScreen<PopupTipsController>("PopupTips");
+
 		Initialize();
 		RegisterEvents();
 
 		EventManager.SendEvent(EventId.AllManagersInitialized);
+	}
+
+	public ScreenStartMenuController StartMenu { get; private set; }
+	public ScreenGameHUDController GameHUD { get; private set; }
+	public ScreenResourceHUDController ResourceHUD { get; private set; }
+	public PopupMainBuildController MainBuild { get; private set; }
+
+	/// <summary>
+	/// A screen on its view, made from its layout on the canvas.
+	/// </summary>
+	private T AddScreen<T>(string viewName) where T : ScreenControllerBase, new()
+	{
+		GameObject view = Object.Instantiate(Resources.Load<GameObject>(VIEW_PATH + viewName));
+		view.name = viewName;
+		view.transform.SetParent(canvasGO.transform, false);
+		T screen = new T();
+		screen.OnAddedToContainer(GO);
+		screen.SetView(view, canvasGO);
+		screens.Add(screen);
+		return screen;
+	}
+
+	/// <summary>
+	/// The managers first, then the screens; the main menu shows until a match starts.
+	/// </summary>
+	public override void Initialize()
+	{
+		base.Initialize();
+		foreach (ScreenControllerBase screen in screens)
+		{
+			screen.Initialize();
+		}
+		ShowMatchScreens(false);
+	}
+
+	public override void RegisterEvents()
+	{
+		base.RegisterEvents();
+		foreach (ScreenControllerBase screen in screens)
+		{
+			screen.RegisterEvents();
+		}
+		ObserveEvent(EventId.GameStarted);
+	}
+
+	public override void OnEvent(EventId eventId, GameEvent args)
+	{
+		if (eventId == EventId.GameStarted)
+		{
+			ShowMatchScreens(true);
+		}
+	}
+
+	private void ShowMatchScreens(bool show)
+	{
+		StartMenu.Show(!show);
+		GameHUD.Show(show);
+		ResourceHUD.Show(show);
+		MainBuild.Show(show);
+	}
+
+	/// <summary>
+	/// A screen is updated while it is shown; DoAlwaysOnUpdate runs in any case.
+	/// </summary>
+	public override void DoUpdate(float dt)
+	{
+		base.DoUpdate(dt);
+		foreach (ScreenControllerBase screen in screens)
+		{
+			if (screen.IsVisible)
+			{
+				screen.DoUpdate(dt);
+			}
+			screen.DoAlwaysOnUpdate(dt);
+		}
+	}
+
+	public override void DoLateUpdate(float dt)
+	{
+		base.DoLateUpdate(dt);
+		foreach (ScreenControllerBase screen in screens)
+		{
+			if (screen.IsVisible)
+			{
+				screen.DoLateUpdate(dt);
+			}
+		}
+	}
+
+	public override void Destroy()
+	{
+		foreach (ScreenControllerBase screen in screens)
+		{
+			screen.Destroy();
+		}
+		base.Destroy();
 	}
 
 	/// <summary>

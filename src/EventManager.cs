@@ -89,6 +89,21 @@ public class EventManager : ManagerBase
 		SendEvent(eventId, args);
 	}
 
+	public void SendEvent(EventId eventId, UnityEngine.Vector3 value)
+	{
+		GameEvent args = GetSharedEvent();
+		args.SetVector3Value(value);
+		SendEvent(eventId, args);
+	}
+
+	public void SendEvent(EventId eventId, Entity entity, UnityEngine.Vector3 value)
+	{
+		GameEvent args = GetSharedEvent();
+		args.SetEntity(entity);
+		args.SetVector3Value(value);
+		SendEvent(eventId, args);
+	}
+
 	public void SendEvent(EventId eventId, int value, float floatValue)
 	{
 		GameEvent args = GetSharedEvent();
@@ -159,7 +174,7 @@ public class EventManager : ManagerBase
 
 	private GameEvent GetSharedEvent()
 	{
-		if (sharedEvents.Count <= sendDepth)
+		while (sharedEvents.Count <= sendDepth)
 		{
 			sharedEvents.Add(new GameEvent());
 		}

@@ -49,9 +49,9 @@ public class PlayerContextManager : ManagerBase
 			go.transform.SetParent(GO.transform);
 			PlayerContext player = new PlayerContext();
 			player.Create(teamId, go, this, isAIOpponent && teamId == LocalPlayerEnemyTeamId);
+			players.Add(teamId, player);
 			player.Initialize();
 			player.RegisterEvents();
-			players.Add(teamId, player);
 		}
 	}
 

@@ -495,6 +495,7 @@ public class PopupChooseCharacterController : PopupControllerBase
 	public override void RegisterEvents()
 	{ 
 		ObserveEvent(EventId.UIGameModeChosen); 
+		ObserveEvent(EventId.GameStarted);
 		ObserveEvent(EventId.UIHeroesButtonClicked);
 		ObserveEvent(EventId.UIGameHUDHeroesButtonClicked); 
 		ObserveEvent(EventId.UIRemoveAdsButtonClicked);

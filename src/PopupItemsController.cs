@@ -146,10 +146,10 @@ public class PopupItemsController : PopupControllerBase {
     }
 
     private void RefreshHero() {
-        if (this.Context.Me.PlayerContextManager.GetMainPlayer() == null) {
+        if (Context.Me.PlayerContextManager.GetMainPlayer() == null) {
             return;
         }
-        string playerId = this.Context.Me.PlayerContextManager.GetMainPlayer().PlayerManager.PlayerId;
+        string playerId = Context.Me.PlayerContextManager.GetMainPlayer().PlayerManager.PlayerId;
         if (!string.IsNullOrEmpty(playerId)) {
             // Icon and name are set once per popup instance, while attack, defense and health are
             // refreshed every time.
@@ -160,8 +160,8 @@ public class PopupItemsController : PopupControllerBase {
                 hasSetHeroDetails = true;
             }
 
-            if (EntityUtils.IsValid(this.Context.Me.PlayerContextManager.GetMainPlayer().PlayerManager.Player)) {
-                Entity player = this.Context.Me.PlayerContextManager.GetMainPlayer().PlayerManager.Player;
+            if (EntityUtils.IsValid(Context.Me.PlayerContextManager.GetMainPlayer().PlayerManager.Player)) {
+                Entity player = Context.Me.PlayerContextManager.GetMainPlayer().PlayerManager.Player;
                 WeaponComponent weapon = player.Get<WeaponComponent>(ComponentType.WeaponComponent);
                 // Shows total attack followed by its parts, for example "12.5 [10.0 + 2.5]".
                 this.SetText("HeroAttack", string.Format("{0:F1} [{1:F1} + {2:F1}]", weapon.AttackPower, weapon.BaseAttackPower, weapon.AttackPowerBuff));
@@ -184,7 +184,7 @@ public class PopupItemsController : PopupControllerBase {
         }
 
         ItemVO vo = currentSelectedSlot.Item.Vo;
-        this.Context.Me.PlayerContextManager.GetMainPlayer().ItemCollectibleManager.ConsumeDiscardItem(vo, false);
+        Context.Me.PlayerContextManager.GetMainPlayer().ItemCollectibleManager.ConsumeDiscardItem(vo, false);
     }
 
     private void OnUseItemClicked() {
@@ -193,7 +193,7 @@ public class PopupItemsController : PopupControllerBase {
         }
 
         ItemVO vo = currentSelectedSlot.Item.Vo;
-        this.Context.Me.PlayerContextManager.GetMainPlayer().ItemCollectibleManager.ConsumeDiscardItem(vo, true);
+        Context.Me.PlayerContextManager.GetMainPlayer().ItemCollectibleManager.ConsumeDiscardItem(vo, true);
     }
 
     public override void RegisterEvents() {

@@ -86,6 +86,7 @@ public class PopupNewGameController : PopupControllerBase
 
     public override void RegisterEvents() {
         ObserveEvent(EventId.UINewGamePopupRequested);
+        ObserveEvent(EventId.GameStarted);
         ObserveEvent(EventId.RemoteSettingsUpdated);
         ObserveEvent(EventId.LanguageChanged);
     }

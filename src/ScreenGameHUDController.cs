@@ -112,6 +112,11 @@ public class ScreenGameHUDController : ScreenControllerBase
         RegisterTextBox("NotificationText");
         RegisterTextBox("TutorialText");
 
+        for (int i = 1; i <= disabledCharacterButtons.Length; i++)
+        {
+            RegisterImage("ImageCharacter" + i);
+        }
+
         RegisterGameObject("ReviveCharacterSlideInPopup");
         // Both revive popups start hidden. The game popup appears only on RevivableGameEnded.
         ShowReviveCharacterSlideInPopup(false);

@@ -15,6 +15,7 @@ public class TutorialManager : ManagerBase, ISaveable
 	}
 
 	private Step step;
+	private bool isVillagerRequested;
 
 	public override void Initialize()
 	{
@@ -24,6 +25,7 @@ public class TutorialManager : ManagerBase, ISaveable
 	public override void RegisterEvents()
 	{
 		ObserveEvent(EventId.GameStarted);
+		ObserveEvent(EventId.VillagerButtonClicked);
 		ObserveEvent(EventId.EntityInitialized);
 		ObserveEvent(EventId.BuildingSpawned);
 		ObserveEvent(EventId.GameViewToggled);
@@ -37,8 +39,12 @@ public class TutorialManager : ManagerBase, ISaveable
 			case EventId.GameStarted:
 				ShowStep();
 				break;
+			case EventId.VillagerButtonClicked:
+				isVillagerRequested = true;
+				break;
 			case EventId.EntityInitialized:
-				if (step == Step.TrainVillager && IsLocal(args.Entity) && EntityUtils.IsVillager(args.Entity) && Context.Me.GameplayManager.HasGameStarted())
+				// A villager the player trained, not one of the village's first.
+				if (step == Step.TrainVillager && isVillagerRequested && IsLocal(args.Entity) && EntityUtils.IsVillager(args.Entity))
 				{
 					Advance();
 				}

@@ -340,6 +340,13 @@ namespace DG.Tweening
 		public static Tweener DOFade(this AudioSource target, float endValue, float duration) =>
 			DOTween.Run(new Tweener(target, () => target.volume, v => target.volume = v, endValue, duration));
 
+		public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) =>
+			DOTween.Run(new Tweener(target, () => target.alpha, v => target.alpha = v, endValue, duration));
+
+		public static Tweener DOFade(this UnityEngine.UI.Image target, float endValue, float duration) =>
+			DOTween.Run(new Tweener(target, () => target.color.a,
+				v => target.color = new Color(target.color.r, target.color.g, target.color.b, v), endValue, duration));
+
 		public static Tweener DOOrthoSize(this Camera target, float endValue, float duration) =>
 			DOTween.Run(new Tweener(target, () => target.orthographicSize, v => target.orthographicSize = v, endValue, duration));
 

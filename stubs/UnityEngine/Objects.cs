@@ -106,6 +106,7 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
+		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 
 		internal override void DestroyNow()
 		{

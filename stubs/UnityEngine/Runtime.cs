@@ -232,3 +232,20 @@ namespace UnityEngine
 		}
 	}
 }
+
+namespace UnityEngine
+{
+	public class YieldInstruction
+	{
+	}
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		public WaitForSeconds(float seconds)
+		{
+			this.seconds = seconds;
+		}
+
+		internal readonly float seconds;
+	}
+}

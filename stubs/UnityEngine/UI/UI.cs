@@ -124,6 +124,8 @@ namespace UnityEngine.UI
 	{
 		internal readonly List<Toggle> toggles = new List<Toggle>();
 		public bool allowSwitchOff { get; set; }
+
+		public IEnumerable<Toggle> ActiveToggles() => toggles.FindAll(t => t.isOn);
 	}
 
 	public class Toggle : Selectable

@@ -1,0 +1,45 @@
+/// <summary>
+/// After Start: play alone, choosing the mode next, or online.
+/// </summary>
+public class PopupSingleMultiplayerController : PopupControllerBase
+{
+	public override void Initialize()
+	{
+		base.Initialize();
+		AddButtonHandler("SinglePlayer", OnSinglePlayerClicked);
+		AddButtonHandler("Multiplayer", OnMultiplayerClicked);
+		AddButtonHandler("Exit", OnExitClicked);
+	}
+
+	public override void RegisterEvents()
+	{
+		ObserveEvent(EventId.UISingleMultiplayerPopupRequested);
+	}
+
+	public override void OnEvent(EventId eventId, GameEvent args)
+	{
+		if (eventId == EventId.UISingleMultiplayerPopupRequested)
+		{
+			Show(true);
+			ShowButton("Multiplayer", DebugEngine.Instance.isMultiplayerEnabled);
+		}
+	}
+
+	private void OnSinglePlayerClicked()
+	{
+		Show(false);
+		Context.Me.EventManager.SendEvent(EventId.UINewGamePopupRequested);
+	}
+
+	private void OnMultiplayerClicked()
+	{
+		Show(false);
+		Context.Me.EventManager.SendEvent(EventId.UIMultiplayerConnectionPopupRequested);
+	}
+
+	private void OnExitClicked()
+	{
+		Show(false);
+		Context.Me.EventManager.SendEvent(EventId.UIMainMenuPopupClosed);
+	}
+}
