@@ -180,6 +180,8 @@ public class GameplayManager : ManagerBase, ISaveable
 		}
 
 		Context.Me.EventManager.SendEvent(EventId.GameStarted);
+		// A match opens in the top-down view.
+		Context.Me.EventManager.SendEvent(EventId.GameViewToggled, viewType);
 
 		if (!isSavedGame)
 		{

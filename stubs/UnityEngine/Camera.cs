@@ -77,9 +77,10 @@ namespace UnityEngine
 		public Vector3 ScreenToViewportPoint(Vector3 position) =>
 			new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
 
-		public Ray ScreenPointToRay(Vector3 position)
+		public Ray ScreenPointToRay(Vector3 position) => ViewportPointToRay(ScreenToViewportPoint(position));
+
+		public Ray ViewportPointToRay(Vector3 v)
 		{
-			Vector3 v = ScreenToViewportPoint(position);
 			float x = (v.x - 0.5f) * 2f, y = (v.y - 0.5f) * 2f;
 			Quaternion rot = transform.rotation;
 			if (orthographic)

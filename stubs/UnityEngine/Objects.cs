@@ -421,8 +421,12 @@ namespace UnityEngine
 
 		static GameObject CopyObject(GameObject original, Dictionary<Object, Object> map)
 		{
-			var copy = new GameObject(original.name) { activeSelfValue = original.activeSelfValue };
+			var copy = new GameObject(original.name) { activeSelfValue = original.activeSelfValue, layer = original.layer };
 			map[original] = copy;
+			if (original.transform is RectTransform rect)
+			{
+				copy.UseRectTransform().sizeDelta = rect.sizeDelta;
+			}
 			copy.transform.localPosition = original.transform.localPosition;
 			copy.transform.localRotation = original.transform.localRotation;
 			copy.transform.localScale = original.transform.localScale;

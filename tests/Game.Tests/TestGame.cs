@@ -24,6 +24,16 @@ namespace Game.Tests
 			return dataPath;
 		}
 
+		/// <summary>Start, single player, the mode's button, the first hero.</summary>
+		public static string StartMatch(string modeButton, string dataPath = null)
+		{
+			dataPath = Start(dataPath);
+			Run("click Start", "click SinglePlayer", "click " + modeButton, "click ChooseChief");
+			return dataPath;
+		}
+
+		public static string Screen() => Player.ScreenText.Show();
+
 		public static void Run(params string[] commands)
 		{
 			foreach (var command in commands)

@@ -1,0 +1,102 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class MatchTests
+	{
+		static PlayerContext Main => Context.Me.PlayerContextManager.GetMainPlayer();
+
+		static Entity Find(string typeId) =>
+			Context.Me.TeamManager.GetTeam(TeamID.Friendly).EntityList.FirstOrDefault(e => e.TypeId == typeId && e.IsActive);
+
+		[Fact]
+		public void ANewGameFromTheMenuStartsTheMatchWithTownHeroAndHud()
+		{
+			TestGame.Start();
+			Assert.Contains("[Start]", TestGame.Screen());
+			Assert.DoesNotContain("[ContinueGame]", TestGame.Screen());
+
+			TestGame.Run("click Start", "click SinglePlayer", "click FixedDays", "click ChooseChief", "wait 1");
+
+			string screen = TestGame.Screen();
+			Assert.Contains("GoalTitle: Survive the days", screen);
+			Assert.Contains("FoodValue: 30/100", screen);
+			Assert.DoesNotContain("[Start]", screen);
+			Assert.Equal("charPlayer", Main.PlayerManager.Player.TypeId);
+			Assert.NotNull(Find("buildingTownCenter"));
+			Assert.Equal(3, Context.Me.TeamManager.GetTeam(TeamID.Friendly).EntityList.Count(EntityUtils.IsVillager));
+		}
+
+		[Fact]
+		public void TrainingAndBuildingSpendTheirCostsAndTheLimitsHold()
+		{
+			TestGame.StartMatch("FixedDays");
+			TestGame.Run("wait 1.5", "click Unit", "click Villager");
+			Assert.Contains("FoodValue: 20/100", TestGame.Screen());
+			Assert.Equal(4, Main.PopulationManager.Population);
+
+			// A site is selected by tapping it; a house on it makes room for five more.
+			Entity site = Find("buildingSite");
+			TestGame.Run($"tap {site.Position.x} {site.Position.z}", "click Building", "click House", "wait 1.5");
+			Assert.Contains("WoodValue: 10/100", TestGame.Screen());
+			Assert.Equal(10, Main.PopulationManager.PopulationMax);
+
+			// Selling refunds half the price.
+			Entity house = Find("buildingHouse");
+			TestGame.Run($"tap {house.Position.x} {house.Position.z}", "click Sell");
+			Assert.Contains("WoodValue: 20/100", TestGame.Screen());
+
+			// The barracks costs more wood than there is.
+			int needMore = 0;
+			Context.Me.EventManager.RegisterObserver(EventId.NeedMoreResources, (id, args) => needMore++);
+			site = Find("buildingSite");
+			TestGame.Run($"tap {site.Position.x} {site.Position.z}", "click Building", "click Barracks");
+			Assert.Null(Find("buildingBarracks"));
+			Assert.True(needMore > 0);
+		}
+
+		[Fact]
+		public void TappingAUnitSelectsItAndTappingTheGroundMovesIt()
+		{
+			TestGame.StartMatch("Peaceful");
+			TestGame.Run("wait 5");
+			// A warrior in the middle of the screen, where the camera looks at the ground.
+			Ray ray = Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
+			Vector3 middle = ray.GetPoint(-ray.origin.y / ray.direction.y);
+			Entity warrior = Context.Me.SpawnManager.SpawnCharacter("charWarrior", middle, TeamID.Friendly);
+			TestGame.Run("wait 0.5", $"tap {middle.x} {middle.z}");
+			Assert.Equal(warrior, Context.Me.SelectionManager.SelectedEntity);
+
+			Vector3 target = middle + new Vector3(4, 0, 2);
+			TestGame.Run($"tap {target.x} {target.z}", "wait 3");
+			Assert.True((warrior.Position - target).magnitude < 1f);
+		}
+
+		[Fact]
+		public void SurvivingTheDaysWinsAndLosingTheTownCenterLoses()
+		{
+			string dataPath = TestGame.NewDataPath();
+			File.WriteAllText(Path.Combine(dataPath, "RemoteSettings.json"),
+				"{\"prop_days_total\": 2, \"prop_day_duration_secs\": 3, \"prop_night_duration_secs\": 3, \"prop_extra_game_secs_first_day\": 0}");
+			TestGame.StartMatch("Peaceful", dataPath);
+			Context.Me.GameplayManager.SetGameMode(Shared.GameMode.FixedDays);
+			bool? won = null;
+			Context.Me.EventManager.RegisterObserver(EventId.GameOver, (id, args) => won = args.BoolValue);
+			TestGame.Run("wait 14");
+			Assert.True(won);
+			Assert.Contains("TitleText: Victory!", TestGame.Screen());
+
+			TestGame.StartMatch("FixedDays", dataPath);
+			won = null;
+			Context.Me.EventManager.RegisterObserver(EventId.GameOver, (id, args) => won = args.BoolValue);
+			Find("buildingTownCenter").Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(5000, null);
+			Assert.Contains("ReviveGameText", TestGame.Screen());
+			Assert.Equal(0f, Time.timeScale);
+			TestGame.Run("click CancelReviveButton");
+			Assert.False(won);
+		}
+	}
+}
