@@ -9,6 +9,24 @@ namespace Player
 	/// </summary>
 	public static class Scene
 	{
+		/// <summary>
+		/// The sound engine's clips, as the scene assigns them: each list one clip of its name.
+		/// </summary>
+		static void SetSounds(SFXEngine sfx)
+		{
+			foreach (var field in typeof(SFXEngine).GetFields())
+			{
+				if (field.FieldType == typeof(AudioClip[]))
+				{
+					field.SetValue(sfx, new[] { Resources.Load<AudioClip>("Audio/" + field.Name) });
+				}
+				else if (field.FieldType == typeof(AudioClip))
+				{
+					field.SetValue(sfx, Resources.Load<AudioClip>("Audio/" + field.Name));
+				}
+			}
+		}
+
 		public static void Load(string dataPath)
 		{
 			HostLoop.Reset();
@@ -20,7 +38,7 @@ namespace Player
 			var engineGO = new GameObject("Engine");
 			engineGO.AddComponent<DebugEngine>();
 			engineGO.AddComponent<AudioSource>();
-			engineGO.AddComponent<SFXEngine>();
+			SetSounds(engineGO.AddComponent<SFXEngine>());
 			engineGO.AddComponent<PurchaserIAP>();
 			engineGO.AddComponent<Engine>();
 

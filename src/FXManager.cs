@@ -60,6 +60,7 @@ public class FXManager : ManagerBase, IPrefsSaveable
                 // The loop controller is synced only once every manager has initialized, because
                 // the scene container's controller may not be ready sooner.
                 ResetEverloopController();
+                SFXEngine.Instance.PlayMusic(IsMusicOn);
                 return;
         }
 

@@ -218,18 +218,30 @@ namespace UnityEngine
 		public string text { get; internal set; }
 	}
 
+	/// <summary>Records what it plays; nothing is heard.</summary>
 	public class AudioSource : Behaviour
 	{
+		readonly List<AudioClip> played = new List<AudioClip>();
+
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public bool isPlaying { get; private set; }
 
-		public void Play() => isPlaying = clip != null;
+		/// <summary>Every clip started on this source, in order.</summary>
+		public IReadOnlyList<AudioClip> Played => played;
+
+		public void Play()
+		{
+			isPlaying = clip != null;
+			if (isPlaying)
+			{
+				played.Add(clip);
+			}
+		}
+
 		public void Stop() => isPlaying = false;
 
-		public void PlayOneShot(AudioClip clipToPlay)
-		{
-		}
+		public void PlayOneShot(AudioClip clipToPlay) => played.Add(clipToPlay);
 	}
 }
 

@@ -1,0 +1,99 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class FeatureTests
+	{
+		static PlayerContext Main => Context.Me.PlayerContextManager.GetMainPlayer();
+
+		/// <summary>The ground point in the middle of the screen.</summary>
+		static Vector3 Middle()
+		{
+			Ray ray = Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
+			return ray.GetPoint(-ray.origin.y / ray.direction.y);
+		}
+
+		[Fact]
+		public void ResearchAtTheStatueSpendsItsCostAndRaisesTheBonus()
+		{
+			TestGame.StartMatch("NoResource");
+			TestGame.Run("wait 5");
+			Vector3 pos = Middle();
+			Entity statue = Context.Me.SpawnManager.SpawnBuilding("buildingStatue", pos, TeamID.Friendly);
+			TestGame.Run("wait 1.5", $"tap {pos.x} {pos.z}", "click ResearchUnitHealth");
+			Assert.True(statue.Get<ResearchComponent>(ComponentType.ResearchComponent).IsResearchInProgress);
+			Assert.Equal(0f, Context.Me.ResearchManager.GetGlobalResearchValue(ResearchType.IncreaseUnitHealth, statue));
+			TestGame.Run("wait 10.5");
+			Assert.Equal(20f, Context.Me.ResearchManager.GetGlobalResearchValue(ResearchType.IncreaseUnitHealth, statue));
+			Entity warrior = Context.Me.SpawnManager.SpawnCharacter("charWarrior", pos, TeamID.Friendly);
+			Assert.Equal(120f, warrior.Get<HealthComponent>(ComponentType.HealthComponent).MaxHealth);
+		}
+
+		[Fact]
+		public void AnItemKilledByTheHeroIsCollectedAndCanBeUsedOrDropped()
+		{
+			TestGame.StartMatch("Peaceful");
+			Entity hero = Main.PlayerManager.Player;
+			Entity chest = Context.Me.SpawnManager.SpawnCollectibleItem("itemPotion", hero.Position + new Vector3(1, 0, 1), TeamID.Enemy);
+			chest.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(10, hero);
+			TestGame.Run("click Items");
+			Assert.Contains("NumValue: 1/5", TestGame.Screen());
+			TestGame.Run("click UseItemButton");
+			Assert.DoesNotContain("NumValue: 1/5", TestGame.Screen());
+		}
+
+		[Fact]
+		public void ACapturableCreepIsCapturedOnTheKillingBlowAndAHireableOneIsHiredForItsCost()
+		{
+			TestGame.StartMatch("Peaceful");
+			Entity hero = Main.PlayerManager.Player;
+			Entity pirate = Context.Me.SpawnManager.SpawnCharacter("charPirate", new Vector3(40, 0, 40), TeamID.Hostile);
+			pirate.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(1000, hero);
+			Assert.True(pirate.IsActive);
+			Assert.Equal(TeamID.Friendly, pirate.TeamId);
+
+			Entity barbarian = Context.Me.SpawnManager.SpawnCharacter("charBarbarian", new Vector3(45, 0, 40), TeamID.Hostile2);
+			Context.Me.EventManager.SendEvent(EventId.EntityHireRequested, barbarian);
+			Assert.Equal(TeamID.Friendly, barbarian.TeamId);
+			Assert.Contains("FoodValue: 20/100", TestGame.Screen());
+		}
+
+		[Fact]
+		public void TheAIVillageBuildsAndTrains()
+		{
+			TestGame.StartMatch("VillageVsVillage");
+			var enemy = Context.Me.TeamManager.GetTeam(TeamID.Enemy).EntityList;
+			int before = enemy.Count;
+			TestGame.Run("wait 20");
+			Assert.Contains(enemy, e => e.TypeId == "buildingHouse");
+			Assert.Equal("charPlayerKnightBoss", Context.Me.PlayerContextManager.GetPlayer(TeamID.Enemy).PlayerManager.Player.TypeId);
+		}
+
+		[Fact]
+		public void TowerRushLoadsAGeneratedLevelWithEnemyTowers()
+		{
+			TestGame.StartMatch("TowerRush");
+			int towers = Context.Me.GameModeHelperManager.CountEnemyBuildings(BuildingType.EnemyTowerSpawner);
+			Assert.True(towers > 0);
+			Assert.NotNull(Context.Me.LevelManager.RandomMapRooms);
+		}
+
+		[Fact]
+		public void MusicPlaysAndSoundsFollowTheSfxSetting()
+		{
+			TestGame.StartMatch("Peaceful");
+			var engineSources = GameObject.Find("Engine").GetComponentsInChildren<AudioSource>();
+			Assert.Contains(engineSources, s => s.Played.Any(clip => clip.name == "menuMusic"));
+
+			TestGame.Run("wait 5");
+			Entity villager = Context.Me.SpawnManager.SpawnCharacter("charVillager", Middle(), TeamID.Friendly);
+			Assert.Contains(villager.AudioSource.Played, clip => clip.name == "spawnedVillager");
+
+			Context.Me.EventManager.SendEvent(EventId.ToggleSFXOnOff);
+			Entity warrior = Context.Me.SpawnManager.SpawnCharacter("charWarrior", Middle(), TeamID.Friendly);
+			Assert.Empty(warrior.AudioSource.Played);
+		}
+	}
+}
