@@ -31,6 +31,7 @@ namespace Player
 		{
 			HostLoop.Reset();
 			RemoteSettings.Restart();
+			PhotonNetwork.Disconnect();
 			EntityFactory.ClearPool();
 			Directory.CreateDirectory(dataPath);
 			HostLoop.PersistentDataPath = dataPath;

@@ -351,6 +351,19 @@ public static class EntityUtils
 		if (move != null)
 		{
 			move.StartMovingTo(pos);
+			SendDestination(entity, pos, false);
+		}
+	}
+
+	/// <summary>
+	/// Online, the moves of this player's units go to the other player.
+	/// </summary>
+	private static void SendDestination(Entity entity, Vector3 pos, bool isManual)
+	{
+		NetworkCharacterComponent network = entity.Get<NetworkCharacterComponent>(ComponentType.NetworkCharacterComponent);
+		if (network != null && !PhotonNetwork.offlineMode && entity.EntityNumber >= 0 && MultiplayerManager.Instance.IsOfflineOrLocalTeam(entity.TeamId))
+		{
+			network.SendDestination(pos, isManual);
 		}
 	}
 
@@ -359,7 +372,12 @@ public static class EntityUtils
 	/// </summary>
 	public static void SetManualDestination(Entity entity, Vector3 pos)
 	{
-		SetDestination(entity, pos);
+		MoveComponent move = entity.Get<MoveComponent>(ComponentType.MoveComponent);
+		if (move != null)
+		{
+			move.StartMovingTo(pos);
+			SendDestination(entity, pos, true);
+		}
 		Context.Me.EventManager.SendEvent(EventId.EntityManualDestinationSet, entity);
 	}
 

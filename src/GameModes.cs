@@ -141,7 +141,7 @@ public class VillageVsVillageAIGameMode : GameModeBase
 
 	public override GameMode Mode { get { return GameMode.VillageVsVillageAI; } }
 	public override bool HasMultipleVillages() { return true; }
-	public override bool ShouldUseAIManager() { return true; }
+	public override bool ShouldUseAIManager() { return !IsMultiplayerMode(); }
 	public override string GetAIBehaviourName() { return AI_BEHAVIOUR; }
 	public override bool ShouldSpawnEnemiesAtNight() { return false; }
 	public override bool HasFiniteDaysLeft() { return false; }

@@ -55,6 +55,15 @@ public class PlayerContextManager : ManagerBase
 		}
 	}
 
+	/// <summary>
+	/// Online, the second player plays the other village.
+	/// </summary>
+	public void SetLocalPlayerTeamId(TeamID localTeam, TeamID enemyTeam)
+	{
+		LocalPlayerTeamId = localTeam;
+		LocalPlayerEnemyTeamId = enemyTeam;
+	}
+
 	public PlayerContext GetMainPlayer()
 	{
 		return GetPlayer(LocalPlayerTeamId);

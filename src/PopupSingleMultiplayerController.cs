@@ -1,5 +1,5 @@
 /// <summary>
-/// After Start: play alone, choosing the mode next, or online.
+/// After Start: play alone, choosing the mode next, or online against another player.
 /// </summary>
 public class PopupSingleMultiplayerController : PopupControllerBase
 {
@@ -34,7 +34,10 @@ public class PopupSingleMultiplayerController : PopupControllerBase
 	private void OnMultiplayerClicked()
 	{
 		Show(false);
-		Context.Me.EventManager.SendEvent(EventId.UIMultiplayerConnectionPopupRequested);
+		// Online the mode is village against village; the hero is chosen next, and choosing it
+		// opens the connection.
+		MultiplayerManager.Instance.Connect();
+		Context.Me.EventManager.SendEvent(EventId.UIGameModeChosen);
 	}
 
 	private void OnExitClicked()
