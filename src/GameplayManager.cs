@@ -45,6 +45,7 @@ public class GameplayManager : ManagerBase, ISaveable
 		{
 			SetGameMode(GameMode.FixedDays);
 		}
+		Context.Me.StatsManager.LoadAllTimeStats();
 	}
 
 	public override void RegisterEvents()
@@ -304,6 +305,7 @@ public class GameplayManager : ManagerBase, ISaveable
 			}
 		}
 		Context.Me.EventManager.SendEvent(EventId.GameOver, friendlyTeamWon);
+		Context.Me.StatsManager.SaveAllTimeStats();
 	}
 
 	private void SaveGame()
@@ -311,6 +313,7 @@ public class GameplayManager : ManagerBase, ISaveable
 		if (hasGameStarted)
 		{
 			Context.Me.SaveGameManager.Save();
+			Context.Me.StatsManager.SaveAllTimeStats();
 		}
 	}
 

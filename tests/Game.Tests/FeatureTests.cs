@@ -95,5 +95,59 @@ namespace Game.Tests
 			Entity warrior = Context.Me.SpawnManager.SpawnCharacter("charWarrior", Middle(), TeamID.Friendly);
 			Assert.Empty(warrior.AudioSource.Played);
 		}
+	
+
+		[Fact]
+		public void TheViewToggleSwitchesBetweenTopDownAndThirdPerson()
+		{
+			string dataPath = TestGame.NewDataPath();
+			System.IO.File.WriteAllText(System.IO.Path.Combine(dataPath, "RemoteSettings.json"), "{\"prop_show_toggle_view_button_on_non_mobile_platform\": true, \"prop_show_3rd_person_controls\": true}");
+			TestGame.StartMatch("Peaceful", dataPath);
+			TestGame.Run("wait 4.5");
+			Assert.True(Camera.main.orthographic);
+			TestGame.Run("click PlayerViewToggle");
+			Assert.True(Context.Me.GameplayManager.IsThirdPersonView());
+			Assert.False(Camera.main.orthographic);
+			TestGame.Run("click PlayerViewToggle");
+			Assert.True(Camera.main.orthographic);
+		}
+
+		[Fact]
+		public void AllTimeStatsAndTheHeroRespawnAreKept()
+		{
+			string dataPath = TestGame.StartMatch("Peaceful");
+			Entity hero = Main.PlayerManager.Player;
+			hero.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(10000, null);
+			Assert.False(hero.IsActive);
+			TestGame.Run("wait 10.5");
+			Assert.True(EntityUtils.IsValid(Main.PlayerManager.Player));
+
+			Context.Me.GameplayManager.EndGame(false);
+			TestGame.Start(dataPath);
+			Assert.Equal(1, Context.Me.StatsManager.GetAllTimeStat(StatsManager.STAT_GAMES_LOST));
+		}
+
+		[Fact]
+		public void ARogueLiteMatchGeneratesItsMapFromTheSeed()
+		{
+			TestGame.StartMatch("RogueLite");
+			LevelInfo info = Context.Me.GameplayManager.GameModeObject.GetLevelInfo();
+			var rooms = Context.Me.LevelManager.RandomMapRooms;
+			Assert.NotEmpty(rooms);
+			var again = new MapGenerator().GenerateMap(new MeshGenerator(), info.width, info.height, info.seed, info.randomFillPercent, info.squareSize, false);
+			Assert.Equal(rooms.Select(r => r.tiles.Count), again.Select(r => r.tiles.Count));
+		}
+
+		[Fact]
+		public void TheTutorialAndTheDebugToolsAct()
+		{
+			TestGame.StartMatch("Peaceful");
+			Assert.Contains("TutorialText: Train a villager", TestGame.Screen());
+			bool follow = DebugEngine.Instance.followPlayerTopDownView;
+			Context.Me.EventManager.SendEvent(EventId.UIDebugFollowPlayerClicked);
+			Assert.NotEqual(follow, DebugEngine.Instance.followPlayerTopDownView);
+			Context.Me.EventManager.SendEvent(EventId.UIDebugFullResourcesClicked);
+			Assert.Contains("FoodValue: 100/100", TestGame.Screen());
+		}
 	}
 }
