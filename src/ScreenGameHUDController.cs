@@ -272,6 +272,8 @@ public class ScreenGameHUDController : ScreenControllerBase
         ObserveEvent(EventId.EntityDamaged);
         ObserveEvent(EventId.TutorialToggleViewShown);
         ObserveEvent(EventId.RevivableGameEnded);
+        ObserveEvent(EventId.TriggerZoneEntered);
+        ObserveEvent(EventId.TriggerZoneExited);
     }
         
     private void ShowReviveCharacterSlideInPopup(bool show)
@@ -840,6 +842,15 @@ public class ScreenGameHUDController : ScreenControllerBase
                 }
                 break;
             }
+
+            case EventId.TriggerZoneEntered:
+            case EventId.TriggerZoneExited:
+                // The zone's offer is for the player's own hero.
+                if (args.Entity != null && args.Entity == Context.Me.PlayerContextManager.GetMainPlayer().PlayerManager.Player)
+                {
+                    TriggerZoneTriggered(args.StringValue, eventid == EventId.TriggerZoneEntered);
+                }
+                break;
 
             case EventId.ShowNotificationText:
                 string text = args.StringValue;

@@ -149,5 +149,19 @@ namespace Game.Tests
 			Context.Me.EventManager.SendEvent(EventId.UIDebugFullResourcesClicked);
 			Assert.Contains("FoodValue: 100/100", TestGame.Screen());
 		}
+	
+
+		[Fact]
+		public void TheHeroInTheMonsterZoneCanCaptureTheMonster()
+		{
+			TestGame.StartMatch("Peaceful");
+			Entity monster = Context.Me.SpawnManager.SpawnCharacter("charMonster", new Vector3(44, 0, -12), TeamID.FriendlyNeutral);
+			Entity hero = Main.PlayerManager.Player;
+			EntityUtils.SetManualDestination(hero, new Vector3(40, 0, -10));
+			TestGame.Run("wait 12");
+			Assert.Contains("[TriggerZoneButton]", TestGame.Screen());
+			TestGame.Run("click TriggerZoneButton");
+			Assert.Equal(TeamID.Friendly, monster.TeamId);
+		}
 	}
 }
