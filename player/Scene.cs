@@ -32,6 +32,7 @@ namespace Player
 			HostLoop.Reset();
 			RemoteSettings.Restart();
 			PhotonNetwork.Disconnect();
+			Random.InitState(0);
 			EntityFactory.ClearPool();
 			Directory.CreateDirectory(dataPath);
 			HostLoop.PersistentDataPath = dataPath;

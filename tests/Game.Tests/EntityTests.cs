@@ -57,11 +57,17 @@ namespace Game.Tests
 			Entity target = Spawn.SpawnCharacter("charEnemyWarrior", new Vector3(8, 0, 6), TeamID.Enemy);
 			Entity targetOfTurret = Spawn.SpawnBuilding("buildingEnemyTower", new Vector3(0, 0, 30), TeamID.Enemy);
 
+			int targetHits = 0, towerHits = 0;
+			Context.Me.EventManager.RegisterObserver(EventId.EntityDamaged, (id, args) =>
+			{
+				targetHits += args.Entity == target ? 1 : 0;
+				towerHits += args.Entity == targetOfTurret ? 1 : 0;
+			});
 			TestGame.Run("wait 3");
 
 			Assert.True(projectiles >= 2);
-			Assert.True(Health(target) < 90 || !target.IsActive);
-			Assert.True(Health(targetOfTurret) < 400);
+			Assert.True(targetHits > 0);
+			Assert.True(towerHits > 0);
 		}
 
 		[Fact]
@@ -105,6 +111,24 @@ namespace Game.Tests
 			TestGame.Run("wait 30");
 
 			Assert.True(resources.GetResourceAmount(ResourceType.Wood) > woodBefore);
+		}
+	
+
+		[Fact]
+		public void FlowScriptsReactToTheGameStartingAndToADeath()
+		{
+			TestGame.Start();
+			Entity statue = Spawn.SpawnBuilding("buildingStatue", new Vector3(30, 0, -30), TeamID.Friendly);
+			TestGame.Run("wait 0.1", "click Start", "click SinglePlayer", "click Peaceful", "click ChooseChief");
+			Assert.Equal(ResearchType.IncreaseBuildingHitPoints, statue.Get<ResearchComponent>(ComponentType.ResearchComponent).ResearchType);
+
+			var resources = Context.Me.PlayerContextManager.GetMainPlayer().ResourceManager;
+			int food = resources.GetResourceAmount(ResourceType.Food);
+			Entity hero = Context.Me.PlayerContextManager.GetMainPlayer().PlayerManager.Player;
+			Entity deer = Spawn.SpawnCharacter("charDeer", new Vector3(30, 0, -40), TeamID.HostileNatural);
+			TestGame.Run("wait 0.1");
+			deer.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(100, hero);
+			Assert.Equal(food + 5, resources.GetResourceAmount(ResourceType.Food));
 		}
 	}
 }
