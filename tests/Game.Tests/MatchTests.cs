@@ -98,5 +98,44 @@ namespace Game.Tests
 			TestGame.Run("click CancelReviveButton");
 			Assert.False(won);
 		}
+	
+
+		[Fact]
+		public void QuickSurvivalWavesGrowAndScoreAndInfiniteCountsTheDays()
+		{
+			TestGame.StartMatch("QuickSurvival");
+			var waves = new System.Collections.Generic.List<float>();
+			int score = 0;
+			Context.Me.EventManager.RegisterObserver(EventId.QuickSurvivalWaveStarted, (id, args) => waves.Add(args.FloatValue));
+			Context.Me.EventManager.RegisterObserver(EventId.QuickSurvivalScoreUpdated, (id, args) => score = args.IntValue);
+			TestGame.Run($"wait {EnemyWaveManager.QUICK_SURVIVAL_WAVE_SECS * 3 + 1}");
+			Assert.Equal(3, waves.Count);
+			Assert.True(waves[2] > waves[0]);
+			Assert.Equal(2, score);
+
+			string dataPath = TestGame.NewDataPath();
+			File.WriteAllText(Path.Combine(dataPath, "RemoteSettings.json"), "{\"prop_day_duration_secs\": 2, \"prop_night_duration_secs\": 2, \"prop_extra_game_secs_first_day\": 0}");
+			TestGame.StartMatch("Infinite", dataPath);
+			TestGame.Run("wait 9");
+			Assert.Contains("ShipProgressText: days: 2", TestGame.Screen());
+			Context.Me.GameplayManager.EndGame(false);
+			Assert.Equal(2, DebugEngine.Instance.InfiniteModeDaysSurvived);
+		}
+
+		[Fact]
+		public void ASaveOfAnotherVersionIsRejectedAndDeleted()
+		{
+			string dataPath = TestGame.StartMatch("FixedDays");
+			TestGame.Run("click PauseButton", "click Home");
+			string save = Path.Combine(dataPath, "vikingvillage.sav");
+			using (var writer = ES2Writer.Create(save))
+			{
+				writer.Write<string>("prod0.0.1");
+				writer.Save(false);
+			}
+			TestGame.Run("click ContinueGame");
+			Assert.False(Context.Me.GameplayManager.HasGameStarted());
+			Assert.False(File.Exists(save));
+		}
 	}
 }
