@@ -14,7 +14,6 @@ public class InputManager : ManagerBase
 	private const float TAP_MOVE_LIMIT = 10f;
 	private const float RAY_LENGTH = 1000f;
 
-	private PlayerContext playerContext;
 	private Vector3 pressPosition;
 	private Vector3 lastPosition;
 	private bool isPressed;
@@ -25,7 +24,6 @@ public class InputManager : ManagerBase
 	public void Setup(TeamID teamId, PlayerContext playerContext)
 	{
 		TeamId = teamId;
-		this.playerContext = playerContext;
 	}
 
 	public bool IsMoreThanOneTouchPresent()

@@ -11,7 +11,6 @@ public class PlayerManager : ManagerBase, ISaveable
 	/// </summary>
 	private const int HERO_SLOT = 0;
 
-	private PlayerContext playerContext;
 	private float respawnTimer;
 
 	public TeamID TeamId { get; private set; }
@@ -38,7 +37,6 @@ public class PlayerManager : ManagerBase, ISaveable
 	public void Setup(TeamID teamId, PlayerContext playerContext)
 	{
 		TeamId = teamId;
-		this.playerContext = playerContext;
 	}
 
 	public override void Initialize()

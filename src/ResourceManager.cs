@@ -9,7 +9,6 @@ using UnityEngine;
 public class ResourceManager : ManagerBase, ISaveable
 {
 	private readonly Dictionary<ResourceType, int> amounts = new Dictionary<ResourceType, int>();
-	private PlayerContext playerContext;
 	private float quickSurvivalResources;
 
 	public TeamID TeamId { get; private set; }
@@ -17,7 +16,6 @@ public class ResourceManager : ManagerBase, ISaveable
 	public void Setup(TeamID teamId, PlayerContext playerContext)
 	{
 		TeamId = teamId;
-		this.playerContext = playerContext;
 	}
 
 	public override void Initialize()
