@@ -72,13 +72,16 @@ public class AnimationComponent : EntityComponentBase {
     }
 
     public override void OnEvent (EventId eventId, GameEvent args) {
-        // Without an Animator no animation event can report the attack, so the attack notification
-        // is sent straight away for this entity's weapon.
+        // Without an Animator no animation event can report the attack or the special attack, so
+        // their notifications are sent straight away for this entity's weapon.
         if (!IsAvailable) {
             if (eventId == EventId.EntityWeaponReadyToFire) {
                 if ((args.Entity != null) && (args.Entity == Entity)) {
                     Context.Me.EventManager.SendEvent (EventId.AnimationEventAttackReceived, Entity);
                 }
+            }
+            else if (eventId == EventId.EntitySpecialReadyToFire && IsSameEntity (args)) {
+                Context.Me.EventManager.SendEvent (EventId.AnimationEventSpecialAttackReceived, Entity);
             }
             return;
         }

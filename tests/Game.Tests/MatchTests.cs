@@ -137,5 +137,52 @@ namespace Game.Tests
 			Assert.False(Context.Me.GameplayManager.HasGameStarted());
 			Assert.False(File.Exists(save));
 		}
+	
+
+		[Fact]
+		public void SelectSimilarRectangleSelectionStancesAndTheHerosHeal()
+		{
+			string dataPath = TestGame.NewDataPath();
+			File.WriteAllText(Path.Combine(dataPath, "RemoteSettings.json"), "{\"prop_show_stance_options\": true, \"prop_show_heal_button\": true}");
+			TestGame.StartMatch("Peaceful", dataPath);
+			TestGame.Run("wait 5");
+			Ray ray = Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
+			Vector3 middle = ray.GetPoint(-ray.origin.y / ray.direction.y);
+			SpawnManager spawn = Context.Me.SpawnManager;
+			Entity w1 = spawn.SpawnCharacter("charWarrior", middle, TeamID.Friendly);
+			Entity w2 = spawn.SpawnCharacter("charWarrior", middle + new Vector3(3, 0, 0), TeamID.Friendly);
+			Entity archer = spawn.SpawnCharacter("charArcherWoman", middle + new Vector3(-3, 0, 0), TeamID.Friendly);
+			SelectionManager selection = Context.Me.SelectionManager;
+
+			TestGame.Run("wait 0.5", $"tap {w1.Position.x} {w1.Position.z}");
+			Context.Me.EventManager.SendEvent(EventId.UIHUDSelectSimilarUnitsButtonClicked);
+			Assert.Equal(new[] { w1, w2 }.OrderBy(e => e.EntityNumber), selection.SecondarySelectedEntities.OrderBy(e => e.EntityNumber));
+
+			// A drag with rectangle selection on picks the units inside it.
+			TestGame.Run("click SelectRectToggle");
+			Vector3 from = Camera.main.WorldToScreenPoint(middle + new Vector3(-5, 0, -2));
+			Vector3 to = Camera.main.WorldToScreenPoint(middle + new Vector3(1, 0, 2));
+			Input.HostMousePosition(from);
+			Input.HostMouse(0, true);
+			Player.Program.RunFrames(1);
+			Input.HostMousePosition(to);
+			Player.Program.RunFrames(1);
+			Input.HostMouse(0, false);
+			Player.Program.RunFrames(1);
+			Assert.Equal(new[] { w1, archer }.OrderBy(e => e.EntityNumber), selection.SecondarySelectedEntities.OrderBy(e => e.EntityNumber));
+			TestGame.Run("click SelectRectToggle");
+
+			// A stance chosen on the HUD reaches the selected unit.
+			TestGame.Run($"tap {w2.Position.x} {w2.Position.z}", "toggle ToggleAggressive");
+			Assert.Equal(StanceType.DefaultWander, w2.Get<StanceComponent>(ComponentType.StanceComponent).StanceType);
+
+			// The hero's special attack heals it for the price in gold.
+			Entity hero = Main.PlayerManager.Player;
+			var health = hero.Get<HealthComponent>(ComponentType.HealthComponent);
+			health.TakeDamage(100, null);
+			TestGame.Run("click SelectHero", "click SelectHero", "click SpecialAttackButton");
+			Assert.True(health.CurHealth > 150);
+			Assert.Contains("GoldValue: 25/100", TestGame.Screen());
+		}
 	}
 }
