@@ -163,5 +163,31 @@ namespace Game.Tests
 			TestGame.Run("click TriggerZoneButton");
 			Assert.Equal(TeamID.Friendly, monster.TeamId);
 		}
+	
+
+		[Fact]
+		public void CreepsSpawnAtTheirPointsAndComeBackAfterDying()
+		{
+			TestGame.StartMatch("Peaceful");
+			TestGame.Run("wait 45");
+			var pirates = Context.Me.TeamManager.GetTeam(TeamID.Hostile).EntityList.Where(e => e.TypeId == "charPirate").ToList();
+			Assert.NotEmpty(pirates);
+			foreach (Entity pirate in pirates)
+			{
+				pirate.Get<HealthComponent>(ComponentType.HealthComponent).KillEntity(null, true);
+			}
+			Assert.DoesNotContain(Context.Me.TeamManager.GetTeam(TeamID.Hostile).EntityList, e => e.TypeId == "charPirate");
+			TestGame.Run("wait 45");
+			Assert.Contains(Context.Me.TeamManager.GetTeam(TeamID.Hostile).EntityList, e => e.TypeId == "charPirate");
+		}
+
+		[Fact]
+		public void LimitlessResourcesShowAsLimitlessAndCostNothing()
+		{
+			TestGame.Start();
+			TestGame.Run("click Start", "click SinglePlayer", "toggle ToggleLimitless", "click FixedDays", "click ChooseChief", "click Unit", "click Villager");
+			Assert.Contains("FoodValue: limitless", TestGame.Screen());
+			Assert.Equal(4, Main.PopulationManager.Population);
+		}
 	}
 }

@@ -48,6 +48,16 @@ namespace Game.Tests
 			Entity house = Find("buildingHouse");
 			TestGame.Run($"tap {house.Position.x} {house.Position.z}", "click Sell");
 			Assert.Contains("WoodValue: 20/100", TestGame.Screen());
+			Assert.Equal(5, Main.PopulationManager.PopulationMax);
+
+			// Past the population limit nothing is trained.
+			int limitReached = 0;
+			Context.Me.EventManager.RegisterObserver(EventId.PopulationLimitReached, (id, args) => limitReached++);
+			TestGame.Run("click Villager");
+			Assert.Equal(5, Main.PopulationManager.Population);
+			TestGame.Run("click Villager");
+			Assert.Equal(5, Main.PopulationManager.Population);
+			Assert.Equal(1, limitReached);
 
 			// The barracks costs more wood than there is.
 			int needMore = 0;

@@ -30,9 +30,12 @@ namespace Game.Tests
 			TestGame.Run("wait 5", "click Unit", "click Villager", "click PauseButton", "click Home");
 			Assert.Contains("[ContinueGame]", TestGame.Screen());
 
-			// A new start of the program finds the save.
+			// A new start of the program finds the save; Start asks before a new game replaces it.
 			TestGame.Start(dataPath);
 			Assert.Contains("[ContinueGame]", TestGame.Screen());
+			TestGame.Run("click Start", "wait 0.5");
+			Assert.Contains("[YesNewGame]", TestGame.Screen());
+			TestGame.Run("click CancelOverwriteGamePopupButton", "wait 0.5");
 			TestGame.Run("click ContinueGame", "wait 0.5");
 			Assert.Equal("Infinite", Context.Me.GameplayManager.GetGameModeString());
 			Assert.Equal(1, Context.Me.GameplayManager.Days);

@@ -122,10 +122,12 @@ namespace UnityEngine.UI
 
 	public class ToggleGroup : UIBehaviour
 	{
-		internal readonly List<Toggle> toggles = new List<Toggle>();
 		public bool allowSwitchOff { get; set; }
 
-		public IEnumerable<Toggle> ActiveToggles() => toggles.FindAll(t => t.isOn);
+		/// <summary>The toggles below the group that belong to it.</summary>
+		internal IEnumerable<Toggle> Toggles => System.Linq.Enumerable.Where(gameObject.GetComponentsInChildren<Toggle>(), t => t.group == this);
+
+		public IEnumerable<Toggle> ActiveToggles() => System.Linq.Enumerable.Where(Toggles, t => t.isOn);
 	}
 
 	public class Toggle : Selectable
@@ -142,12 +144,7 @@ namespace UnityEngine.UI
 		public ToggleGroup group
 		{
 			get => groupValue;
-			set
-			{
-				groupValue?.toggles.Remove(this);
-				groupValue = value;
-				groupValue?.toggles.Add(this);
-			}
+			set => groupValue = value;
 		}
 
 		/// <summary>Turning one toggle of a group on turns the others off.</summary>
@@ -167,7 +164,7 @@ namespace UnityEngine.UI
 				isOnValue = value;
 				if (value && groupValue != null)
 				{
-					foreach (var other in groupValue.toggles.ToArray())
+					foreach (var other in System.Linq.Enumerable.ToArray(groupValue.Toggles))
 					{
 						if (other != this && other.isOnValue)
 						{
