@@ -8,6 +8,8 @@ using UnityEngine;
 /// </summary>
 public class ResourceManager : ManagerBase, ISaveable
 {
+	private static readonly ResourceType[] RESOURCE_TYPES = { ResourceType.Food, ResourceType.Wood, ResourceType.Stone };
+
 	private readonly Dictionary<ResourceType, int> amounts = new Dictionary<ResourceType, int>();
 	private float quickSurvivalResources;
 
@@ -27,7 +29,7 @@ public class ResourceManager : ManagerBase, ISaveable
 		amounts[ResourceType.Wood] = (isQuickSurvival ? debug.resourceWoodQuickSurvival : debug.resourceWood) * multiplier;
 		amounts[ResourceType.Stone] = (isQuickSurvival ? debug.resourceGoldQuickSurvival : debug.resourceGold) * multiplier;
 		quickSurvivalResources = 0;
-		foreach (ResourceType type in new[] { ResourceType.Food, ResourceType.Wood, ResourceType.Stone })
+		foreach (ResourceType type in RESOURCE_TYPES)
 		{
 			SendAmountChanged(type);
 		}
@@ -53,7 +55,7 @@ public class ResourceManager : ManagerBase, ISaveable
 			case EventId.UIDebugFullResourcesClicked:
 				if (IsLocalPlayer())
 				{
-					foreach (ResourceType type in new[] { ResourceType.Food, ResourceType.Wood, ResourceType.Stone })
+					foreach (ResourceType type in RESOURCE_TYPES)
 					{
 						AddAmount(type, GetResourceMax(type));
 					}
@@ -222,7 +224,7 @@ public class ResourceManager : ManagerBase, ISaveable
 
 	public void Load(ES2Reader reader)
 	{
-		foreach (ResourceType type in new[] { ResourceType.Food, ResourceType.Wood, ResourceType.Stone })
+		foreach (ResourceType type in RESOURCE_TYPES)
 		{
 			amounts[type] = reader.Read<int>();
 			SendAmountChanged(type);
@@ -231,7 +233,7 @@ public class ResourceManager : ManagerBase, ISaveable
 
 	public void Save(ES2Writer writer)
 	{
-		foreach (ResourceType type in new[] { ResourceType.Food, ResourceType.Wood, ResourceType.Stone })
+		foreach (ResourceType type in RESOURCE_TYPES)
 		{
 			writer.Write<int>(amounts[type]);
 		}
