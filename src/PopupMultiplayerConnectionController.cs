@@ -29,13 +29,14 @@ public class PopupMultiplayerConnectionController : PopupControllerBase {
 
     public override void RegisterEvents() {
         ObserveEvent(EventId.UIMultiplayerConnectionPopupRequested);
+        ObserveEvent(EventId.GameStarted);
         ObserveEvent(EventId.RemoteSettingsUpdated);
     }
 
     public override void OnEvent(EventId eventId, GameEvent args) {
 
         switch (eventId) {
-            // GameStarted is handled here, but RegisterEvents does not observe it.
+            // The match starting closes the connection popup.
             case EventId.GameStarted: {
                 ClosePopup();
             }
