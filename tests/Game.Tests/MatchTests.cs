@@ -194,5 +194,18 @@ namespace Game.Tests
 			Assert.True(health.CurHealth > 150);
 			Assert.Contains("GoldValue: 25/100", TestGame.Screen());
 		}
+	
+
+		[Fact]
+		public void AWatchedAdRevivesTheLostTownCenter()
+		{
+			TestGame.StartMatch("FixedDays");
+			Find("buildingTownCenter").Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(5000, null);
+			UnityEngine.Advertisements.Advertisement.FinishNextAds(1);
+			TestGame.Run("click ReviveGameButton", "wait 1.5");
+			Assert.NotNull(Find("buildingTownCenter"));
+			Assert.True(Context.Me.GameplayManager.HasGameStarted());
+			Assert.Equal(1f, Time.timeScale);
+		}
 	}
 }
