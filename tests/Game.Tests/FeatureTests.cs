@@ -68,7 +68,10 @@ namespace Game.Tests
 			int before = enemy.Count;
 			TestGame.Run("wait 20");
 			Assert.Contains(enemy, e => e.TypeId == "buildingHouse");
-			Assert.Equal("charPlayerKnightBoss", Context.Me.PlayerContextManager.GetPlayer(TeamID.Enemy).PlayerManager.Player.TypeId);
+			Assert.True(enemy.Count(EntityUtils.IsVillager) > 3);
+			Entity boss = Context.Me.PlayerContextManager.GetPlayer(TeamID.Enemy).PlayerManager.Player;
+			Assert.Equal("charPlayerKnightBoss", boss.TypeId);
+			Assert.Equal("buildingTownCenter", boss.Get<TargetComponent>(ComponentType.TargetComponent).ManualTarget.TypeId);
 		}
 
 		[Fact]
@@ -110,6 +113,12 @@ namespace Game.Tests
 			Assert.False(Camera.main.orthographic);
 			TestGame.Run("click PlayerViewToggle");
 			Assert.True(Camera.main.orthographic);
+
+			// The mouse wheel zooms the top-down view.
+			float size = Camera.main.orthographicSize;
+			Input.HostScroll(-2);
+			TestGame.Run("wait 0.1");
+			Assert.True(Camera.main.orthographicSize > size);
 		}
 
 		[Fact]
