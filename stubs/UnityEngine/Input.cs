@@ -31,7 +31,6 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 		static readonly bool[] mouseHeld = new bool[3];
 		static readonly bool[] mouseDown = new bool[3];
 		static readonly bool[] mouseUp = new bool[3];
@@ -42,7 +41,6 @@ namespace UnityEngine
 			HostLoop.FrameEnded += () =>
 			{
 				down.Clear();
-				up.Clear();
 				for (int i = 0; i < 3; i++)
 				{
 					mouseDown[i] = mouseUp[i] = false;
@@ -56,7 +54,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) => held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 		public static bool GetMouseButton(int button) => mouseHeld[button];
 		public static bool GetMouseButtonDown(int button) => mouseDown[button];
 		public static bool GetMouseButtonUp(int button) => mouseUp[button];
@@ -70,9 +67,9 @@ namespace UnityEngine
 			{
 				down.Add(key);
 			}
-			else if (!pressed && held.Remove(key))
+			else if (!pressed)
 			{
-				up.Add(key);
+				held.Remove(key);
 			}
 		}
 

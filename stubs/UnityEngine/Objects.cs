@@ -586,12 +586,6 @@ namespace UnityEngine
 			set => rotation = Quaternion.Euler(value);
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get => localRotation.eulerAngles;
-			set => localRotation = Quaternion.Euler(value);
-		}
-
 		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 right => rotation * Vector3.right;
 		public Vector3 up => rotation * Vector3.up;
@@ -608,8 +602,6 @@ namespace UnityEngine
 		public void Translate(Vector3 translation) => position += rotation * translation;
 
 		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-		public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
 
 		public Vector3 InverseTransformVector(Vector3 v)
 		{

@@ -9,7 +9,6 @@ namespace UnityEngine
 	public enum QueryTriggerInteraction
 	{
 		UseGlobal,
-		Ignore,
 		Collide,
 	}
 
@@ -67,7 +66,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
 
 		/// <summary>The box in local space, scaled and moved with the transform.</summary>
 		protected virtual Vector3 LocalCenter => Vector3.zero;
@@ -121,14 +119,14 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		static IEnumerable<Collider> Colliders(int layerMask, QueryTriggerInteraction triggers)
+		static IEnumerable<Collider> Colliders(int layerMask)
 		{
 			foreach (var root in HostLoop.roots.ToArray())
 			{
 				foreach (var c in root.AllComponents())
 				{
 					if (c is Collider col && col.enabled && !col.destroyed && col.gameObject.activeInHierarchy &&
-						(layerMask & (1 << col.gameObject.layer)) != 0 && (!col.isTrigger || triggers != QueryTriggerInteraction.Ignore))
+						(layerMask & (1 << col.gameObject.layer)) != 0)
 					{
 						yield return col;
 					}
@@ -140,7 +138,7 @@ namespace UnityEngine
 		{
 			hitInfo = new RaycastHit { distance = float.MaxValue };
 			bool hit = false;
-			foreach (var col in Colliders(layerMask, QueryTriggerInteraction.Ignore))
+			foreach (var col in Colliders(layerMask))
 			{
 				if (col.bounds.IntersectRay(ray, out float distance) && distance <= maxDistance && distance < hitInfo.distance)
 				{
@@ -164,7 +162,7 @@ namespace UnityEngine
 			QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
 			int count = 0;
-			foreach (var col in Colliders(layerMask, queryTriggerInteraction))
+			foreach (var col in Colliders(layerMask))
 			{
 				if (count >= results.Length)
 				{
@@ -187,7 +185,6 @@ namespace UnityEngine
 
 		public void SetFloat(string name, float value) => parameters[name] = value;
 		public void SetInteger(string name, int value) => parameters[name] = value;
-		public void SetBool(string name, bool value) => parameters[name] = value;
 		public void SetTrigger(string name) => triggers.Add(name);
 		public void ResetTrigger(string name) => triggers.Remove(name);
 	}

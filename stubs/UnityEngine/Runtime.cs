@@ -117,9 +117,6 @@ namespace UnityEngine
 	{
 		public static bool isDebugBuild => false;
 
-		public static void Log(object message) => Console.WriteLine(message);
-		public static void LogWarning(object message) => Console.WriteLine(message);
-		public static void LogError(object message) => Console.WriteLine(message);
 		public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
 		public static void LogWarningFormat(string format, params object[] args) => Console.WriteLine(format, args);
 		public static void LogErrorFormat(string format, params object[] args) => Console.WriteLine(format, args);

@@ -71,8 +71,6 @@ namespace UnityEngine
 	public sealed class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1f;
-		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 	}
 }
 
@@ -180,7 +178,5 @@ namespace UnityEngine.UI
 
 	public class ScrollRect : UIBehaviour
 	{
-		public float verticalNormalizedPosition { get; set; } = 1f;
-		public float horizontalNormalizedPosition { get; set; }
 	}
 }
