@@ -145,14 +145,6 @@ namespace NodeCanvas.Framework
 			}
 			status = Status.Resting;
 		}
-
-		internal void Pause()
-		{
-			if (status == Status.Running)
-			{
-				OnPause();
-			}
-		}
 	}
 
 	public abstract class ActionTask<T> : ActionTask where T : Component
@@ -385,18 +377,6 @@ namespace NodeCanvas.BehaviourTrees
 			{
 				running = false;
 				behaviour?.root.Reset();
-			}
-		}
-
-		public void PauseBehaviour()
-		{
-			if (running)
-			{
-				running = false;
-				foreach (var task in behaviour.root.Tasks())
-				{
-					task.Pause();
-				}
 			}
 		}
 

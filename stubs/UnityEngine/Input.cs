@@ -52,7 +52,6 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get; private set; }
 		public static int touchCount => 0;
 
-		public static bool GetKey(KeyCode key) => held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetMouseButton(int button) => mouseHeld[button];
 		public static bool GetMouseButtonDown(int button) => mouseDown[button];

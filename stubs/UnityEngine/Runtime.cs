@@ -222,21 +222,16 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public bool isPlaying { get; private set; }
-
 		/// <summary>Every clip started on this source, in order.</summary>
 		public IReadOnlyList<AudioClip> Played => played;
 
 		public void Play()
 		{
-			isPlaying = clip != null;
-			if (isPlaying)
+			if (clip != null)
 			{
 				played.Add(clip);
 			}
 		}
-
-		public void Stop() => isPlaying = false;
 
 		public void PlayOneShot(AudioClip clipToPlay) => played.Add(clipToPlay);
 	}
