@@ -32,9 +32,17 @@ public class AchievementsManager : ManagerBase
 	}
 
 	/// <summary>
-	/// Receives the new day count carried in the DaysSurvivedChanged event.
+	/// Receives the new day count carried in the DaysSurvivedChanged event and unlocks each
+	/// day-survival achievement it has reached.
 	/// </summary>
 	void HandleDaysSurvivedAchievements(int daysSurvived)
 	{
+		foreach (int days in new[] { 1, 5, 10 })
+		{
+			if (daysSurvived >= days)
+			{
+				Engine.Instance.ManageriOS.UnlockAchievement("vikingvillage.achievement.survived.days." + days);
+			}
+		}
 	}
 }

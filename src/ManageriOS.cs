@@ -27,9 +27,22 @@ public class ManageriOS
 		return Application.platform == RuntimePlatform.IPhonePlayer && Application.installMode == ApplicationInstallMode.Adhoc;
 	}
 
+	/// <summary>
+	/// Makes the achievement known to Game Center, not yet earned.
+	/// </summary>
 	public void RegisterAchievement(string achievementId)
 	{
-		Social.ReportProgress(achievementId, 100.0, success =>
+		ReportProgress(achievementId, 0.0);
+	}
+
+	public void UnlockAchievement(string achievementId)
+	{
+		ReportProgress(achievementId, 100.0);
+	}
+
+	private void ReportProgress(string achievementId, double progress)
+	{
+		Social.ReportProgress(achievementId, progress, success =>
 		{
 			Debug.LogFormat("Achievement {0} reported: {1}", achievementId, success);
 		});

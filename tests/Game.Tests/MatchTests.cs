@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -95,9 +96,16 @@ namespace Game.Tests
 			Context.Me.GameplayManager.SetGameMode(Shared.GameMode.FixedDays);
 			bool? won = null;
 			Context.Me.EventManager.RegisterObserver(EventId.GameOver, (id, args) => won = args.BoolValue);
+			var log = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(log);
 			TestGame.Run("wait 14");
+			Console.SetOut(console);
 			Assert.True(won);
 			Assert.Contains("TitleText: Victory!", TestGame.Screen());
+			// The days survived earn their achievements, and only those.
+			Assert.Contains("progress 100 on vikingvillage.achievement.survived.days.1", log.ToString());
+			Assert.DoesNotContain("progress 100 on vikingvillage.achievement.survived.days.5", log.ToString());
 
 			TestGame.StartMatch("FixedDays", dataPath);
 			won = null;
