@@ -28,6 +28,10 @@ namespace Player
 				{
 					HostLoop.Platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), args[++i], true);
 				}
+				else if (args[i] == "--editor")
+				{
+					HostLoop.IsEditor = true;
+				}
 				else
 				{
 					input = new StreamReader(args[i]);

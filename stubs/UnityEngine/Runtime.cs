@@ -21,6 +21,7 @@ namespace UnityEngine
 
 		public static string PersistentDataPath { get; set; } = System.IO.Path.GetTempPath();
 		public static RuntimePlatform Platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		public static bool IsEditor { get; set; }
 
 		public static IEnumerable<GameObject> Roots => roots.ToArray();
 
@@ -145,7 +146,7 @@ namespace UnityEngine
 	{
 		/// <summary>A free build's identifier: the free-version checks stay in force.</summary>
 		public static string identifier => "com.example.villagebuilder.free";
-		public static bool isEditor => false;
+		public static bool isEditor => HostLoop.IsEditor;
 		public static string persistentDataPath => HostLoop.PersistentDataPath;
 		public static RuntimePlatform platform => HostLoop.Platform;
 		public static ApplicationInstallMode installMode => ApplicationInstallMode.Store;

@@ -21,6 +21,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SameDevice1v1IsOfferedInTheEditorAndStartsBothVillages()
+		{
+			TestGame.Start();
+			TestGame.Run("click Start", "click SinglePlayer");
+			Assert.DoesNotContain("[SameDevice1v1]", TestGame.Screen());
+			HostLoop.IsEditor = true;
+			try
+			{
+				TestGame.StartMatch("SameDevice1v1");
+			}
+			finally
+			{
+				HostLoop.IsEditor = false;
+			}
+			Assert.Equal(Shared.GameMode.SameDevice1v1, Context.Me.GameplayManager.GameModeObject.Mode);
+			foreach (TeamID team in new[] { TeamID.Friendly, TeamID.Enemy })
+			{
+				Assert.Contains(Context.Me.TeamManager.GetTeam(team).EntityList, e => e.TypeId == "buildingTownCenter" && e.IsActive);
+			}
+		}
+
+		[Fact]
 		public void APeersEventsSpawnMoveAndKillItsUnitsAndStaleMovesAreDropped()
 		{
 			TestGame.StartMatch("VillageVsVillage");
