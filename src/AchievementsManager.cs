@@ -32,17 +32,14 @@ public class AchievementsManager : ManagerBase
 	}
 
 	/// <summary>
-	/// Receives the new day count carried in the DaysSurvivedChanged event and unlocks each
-	/// day-survival achievement it has reached.
+	/// Receives the new day count carried in the DaysSurvivedChanged event and unlocks the
+	/// day-survival achievement on the day it is reached.
 	/// </summary>
 	void HandleDaysSurvivedAchievements(int daysSurvived)
 	{
-		foreach (int days in new[] { 1, 5, 10 })
+		if (daysSurvived == 1 || daysSurvived == 5 || daysSurvived == 10)
 		{
-			if (daysSurvived >= days)
-			{
-				Engine.Instance.ManageriOS.UnlockAchievement("vikingvillage.achievement.survived.days." + days);
-			}
+			Engine.Instance.ManageriOS.UnlockAchievement("vikingvillage.achievement.survived.days." + daysSurvived);
 		}
 	}
 }
