@@ -13,6 +13,7 @@ namespace Player
 	public static class Program
 	{
 		public const float FrameStep = 1f / 30f;
+		const int DragSteps = 5;
 
 		public static int Main(string[] args)
 		{
@@ -92,11 +93,23 @@ namespace Player
 					RunFrames(1);
 					break;
 				case "tap":
+				case "drag":
 					float[] xz = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-					Input.HostMousePosition(Camera.main.WorldToScreenPoint(new Vector3(xz[0], 0, xz[1])));
+					Vector3 from = Camera.main.WorldToScreenPoint(new Vector3(xz[0], 0, xz[1]));
+					Vector3 to = xz.Length == 4 ? Camera.main.WorldToScreenPoint(new Vector3(xz[2], 0, xz[3])) : from;
+					Input.HostMousePosition(from);
 					Input.HostMouse(0, true);
 					RunFrames(1);
+					for (int step = 1; from != to && step <= DragSteps; step++)
+					{
+						Input.HostMousePosition(from + (to - from) * ((float)step / DragSteps));
+						RunFrames(1);
+					}
 					Input.HostMouse(0, false);
+					RunFrames(1);
+					break;
+				case "scroll":
+					Input.HostScroll(float.Parse(arg, CultureInfo.InvariantCulture));
 					RunFrames(1);
 					break;
 				default:

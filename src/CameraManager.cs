@@ -97,6 +97,7 @@ public class CameraManager : ManagerBase {
 	public override void OnEvent(EventId eventid, GameEvent args){
 		switch(eventid){
 			case EventId.GameStarted		:
+				cameraContainer.transform.DOKill();
 				isTweening = true;
 				// The tween always starts from size 31 and eases to the game mode's zoom over 4 s.
 				// Follow, pan and zoom input are ignored until OnComplete clears isTweening.

@@ -20,10 +20,11 @@ public abstract class GameModeBase
 
 	// Camera
 	public virtual bool IsCameraStatic() { return false; }
-	public virtual Vector3 GetCameraInitialPosition() { return GetVillageBasePos(Context.Me.PlayerContextManager.LocalPlayerTeamId) + new Vector3(0f, 40f, -40f); }
-	public virtual Vector3 GetCameraInitialRotation() { return new Vector3(45f, 0f, 0f); }
+	// While the camera rig follows the hero, the camera keeps its plain offset from the rig.
+	public virtual Vector3 GetCameraInitialPosition() { return DebugEngine.Instance.followPlayerTopDownView ? Vector3.zero : GetVillageBasePos(Context.Me.PlayerContextManager.LocalPlayerTeamId); }
+	public virtual Vector3 GetCameraInitialRotation() { return new Vector3(40f, -135f, 0f); }
 	public virtual float GetCameraInitialZoom() { return 15f; }
-	public virtual bool ShouldCenterCameraOnPlayer() { return true; }
+	public virtual bool ShouldCenterCameraOnPlayer() { return !DebugEngine.Instance.followPlayerTopDownView; }
 
 	// Level
 	public virtual GameLevelType GetGameLevelType() { return GameLevelType.DefaultSquare; }

@@ -158,6 +158,7 @@ public class SameDevice1v1GameMode : GameModeBase
 	public override bool IsCameraStatic() { return true; }
 	public override bool ShouldCenterCameraOnPlayer() { return false; }
 	public override Vector3 GetCameraInitialPosition() { return new Vector3(0f, 60f, -40f); }
+	public override Vector3 GetCameraInitialRotation() { return new Vector3(45f, 0f, 0f); }
 	public override float GetCameraInitialZoom() { return 45f; }
 	public override bool ShouldSpawnEnemiesAtNight() { return false; }
 	public override bool ShouldSpawnMob() { return false; }

@@ -121,6 +121,10 @@ public class TargetComponent : EntityComponentBase
 		case EventId.EntityManualDestinationSet:
 		case EventId.EntityStartedMovingTowardsOwner:
 			// A move order or return to the owner drops manual focus and the remembered attacker.
+			if (null == args.Entity || args.Entity != base.Entity)
+			{
+				return;
+			}
 			this.ManualTarget = null;
 			this.SetAttacker(null);
 			return;

@@ -255,6 +255,21 @@ namespace NodeCanvas.BehaviourTrees
 		public override IEnumerable<ActionTask> Tasks() { yield return task; }
 	}
 
+	/// <summary>A condition leaf, {"check": "Type.Method", "of": "variable"}: succeeds when the game's static
+	/// bool method, given that blackboard variable, returns true.</summary>
+	sealed class CheckTask : ActionTask
+	{
+		public MethodInfo method;
+		public string variable;
+
+		protected override void OnExecute()
+		{
+			var read = typeof(IBlackboard).GetMethod("GetVariable").MakeGenericMethod(method.GetParameters()[0].ParameterType);
+			var value = (Variable)read.Invoke(blackboard, new object[] { variable });
+			EndAction((bool)method.Invoke(null, new[] { value?.objectValue }));
+		}
+	}
+
 	/// <summary>Sequence (all must succeed), Selector (first success) or Repeat (runs its child forever).</summary>
 	sealed class CompositeNode : BTNode
 	{
@@ -330,6 +345,14 @@ namespace NodeCanvas.BehaviourTrees
 				}
 				GraphJson.FillParameters(task);
 				return new ActionNode { task = task };
+			}
+			if (e.TryGetProperty("check", out var check))
+			{
+				string name = check.GetString();
+				int dot = name.LastIndexOf('.');
+				var method = GraphJson.ResolveType(name.Substring(0, dot)).GetMethod(name.Substring(dot + 1))
+					?? throw new ArgumentException("Graph: no method " + name);
+				return new ActionNode { task = new CheckTask { method = method, variable = e.GetProperty("of").GetString() } };
 			}
 			var node = new CompositeNode { kind = e.GetProperty("type").GetString() };
 			foreach (var child in e.GetProperty("children").EnumerateArray())

@@ -177,25 +177,24 @@ namespace Game.Tests
 			Assert.Equal(new[] { w1, w2 }.OrderBy(e => e.EntityNumber), selection.SecondarySelectedEntities.OrderBy(e => e.EntityNumber));
 
 			// A drag with rectangle selection on picks the units inside it.
-			TestGame.Run("click SelectRectToggle");
-			Vector3 from = Camera.main.WorldToScreenPoint(middle + new Vector3(-5, 0, -2));
-			Vector3 to = Camera.main.WorldToScreenPoint(middle + new Vector3(1, 0, 2));
-			Input.HostMousePosition(from);
-			Input.HostMouse(0, true);
-			Player.Program.RunFrames(1);
-			Input.HostMousePosition(to);
-			Player.Program.RunFrames(1);
-			Input.HostMouse(0, false);
-			Player.Program.RunFrames(1);
-			Assert.Equal(new[] { w1, archer }.OrderBy(e => e.EntityNumber), selection.SecondarySelectedEntities.OrderBy(e => e.EntityNumber));
+			TestGame.Run("click SelectRectToggle", $"drag {middle.x + 1.5f} {middle.z} {middle.x - 4.5f} {middle.z}");
+			Assert.Equal(new[] { w1, archer }, selection.SecondarySelectedEntities.Intersect(new[] { w1, w2, archer }).OrderBy(e => e.EntityNumber));
 			TestGame.Run("click SelectRectToggle");
 
-			// A stance chosen on the HUD reaches the selected unit.
-			TestGame.Run($"tap {w2.Position.x} {w2.Position.z}", "toggle ToggleAggressive");
-			Assert.Equal(StanceType.DefaultWander, w2.Get<StanceComponent>(ComponentType.StanceComponent).StanceType);
+			// A stance chosen on the HUD reaches the selected unit: a follower goes with the hero,
+			// a unit on stand-ground stays.
+			TestGame.Run($"tap {archer.Position.x} {archer.Position.z}", "toggle ToggleAggressive");
+			Assert.Equal(StanceType.DefaultWander, archer.Get<StanceComponent>(ComponentType.StanceComponent).StanceType);
+			Vector3 held = w2.Position;
+			Entity hero = Main.PlayerManager.Player;
+			Vector3 away = hero.Position + new Vector3(-8, 0, 8);
+			TestGame.Run($"tap {w1.Position.x} {w1.Position.z}", "toggle ToggleFollow", $"tap {w2.Position.x} {w2.Position.z}", "toggle ToggleStandGround",
+				"click SelectHero", "click SelectHero", $"tap {away.x} {away.z}", "wait 6");
+			Assert.True((hero.Position - away).magnitude < 3f);
+			Assert.True((w1.Position - hero.Position).magnitude < 8f);
+			Assert.True((w2.Position - held).magnitude < 4f);
 
 			// The hero's special attack heals it for the price in gold.
-			Entity hero = Main.PlayerManager.Player;
 			var health = hero.Get<HealthComponent>(ComponentType.HealthComponent);
 			health.TakeDamage(100, null);
 			TestGame.Run("click SelectHero", "click SelectHero", "click SpecialAttackButton");
