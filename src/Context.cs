@@ -63,6 +63,8 @@ public class Context : GameComponentBase
 		TeamManager = Add<TeamManager>(ComponentType.TeamManager);
 		FXManager = Add<FXManager>(ComponentType.FXManager);
 		MultiplayerManager = Add<MultiplayerManager>(ComponentType.MultiplayerManager);
+		// The stats count a day or a kill before the match can end on it.
+		StatsManager = Add<StatsManager>(ComponentType.StatsManager);
 		GameplayManager = Add<GameplayManager>(ComponentType.GameplayManager);
 		PlayerContextManager = Add<PlayerContextManager>(ComponentType.PlayerContextManager);
 		ResearchManager = Add<ResearchManager>(ComponentType.ResearchManager);
@@ -71,7 +73,6 @@ public class Context : GameComponentBase
 		LevelManager = Add<LevelManager>(ComponentType.LevelManager);
 		DayNightManager = Add<DayNightManager>(ComponentType.DayNightManager);
 		CreepManager = Add<CreepManager>(ComponentType.CreepManager);
-		StatsManager = Add<StatsManager>(ComponentType.StatsManager);
 		CameraManager = Add<CameraManager>(ComponentType.CameraManager);
 		PauseManager = Add<PauseManager>(ComponentType.PauseManager);
 		TriggerZoneManager = Add<TriggerZoneManager>(ComponentType.TriggerZoneManager);

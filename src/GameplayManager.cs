@@ -108,8 +108,7 @@ public class GameplayManager : ManagerBase, ISaveable
 				break;
 			case EventId.UIResetClicked:
 			case EventId.UIGameOverNextLevelClicked:
-				ReturnToMainMenu();
-				StartGame(false);
+				RestartGame();
 				break;
 		}
 	}
@@ -179,6 +178,11 @@ public class GameplayManager : ManagerBase, ISaveable
 			Days = 0;
 			Context.Me.DayNightManager.Reset();
 		}
+		// The player's very first match opens with an ad only where the settings ask for it.
+		if (DebugEngine.Instance.showAdsBeforeFirstGame || Context.Me.StatsManager.GetAllTimeStat(StatsManager.STAT_GAMES_STARTED) > 0)
+		{
+			DebugEngine.Instance.ShowAd(true);
+		}
 
 		Context.Me.EventManager.SendEvent(EventId.GameStarted);
 		// A match opens in the top-down view.
@@ -203,6 +207,7 @@ public class GameplayManager : ManagerBase, ISaveable
 		else
 		{
 			IsSavedGame = false;
+			ReturnToMainMenu();
 		}
 	}
 
@@ -306,6 +311,7 @@ public class GameplayManager : ManagerBase, ISaveable
 		}
 		Context.Me.EventManager.SendEvent(EventId.GameOver, friendlyTeamWon);
 		Context.Me.StatsManager.SaveAllTimeStats();
+		DebugEngine.Instance.ShowAd(false);
 	}
 
 	private void SaveGame()
@@ -331,6 +337,22 @@ public class GameplayManager : ManagerBase, ISaveable
 			}
 		}
 		Context.Me.ResetManagers();
+	}
+
+	/// <summary>
+	/// The match again with the same heroes, on player contexts made anew once the screens observe
+	/// them, as the hero popup starts a match.
+	/// </summary>
+	private void RestartGame()
+	{
+		PlayerContextManager players = Context.Me.PlayerContextManager;
+		string heroId = players.GetMainPlayer().PlayerManager.PlayerId;
+		string enemyHeroId = players.GetPlayer(players.LocalPlayerEnemyTeamId).PlayerManager.PlayerId;
+		ReturnToMainMenu();
+		players.CreatePlayerContexts();
+		players.GetMainPlayer().PlayerManager.SetPlayerId(heroId);
+		players.GetPlayer(players.LocalPlayerEnemyTeamId).PlayerManager.SetPlayerId(enemyHeroId);
+		StartGame(false);
 	}
 
 	public void Load(ES2Reader reader)

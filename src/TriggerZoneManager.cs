@@ -73,9 +73,9 @@ public class TriggerZoneManager : ManagerBase
 			{
 				triggerZoneTeam = Context.Me.PlayerContextManager.LocalPlayerTeamId;
 
-				// The capture event is sent only once until Initialize or Destroy clears the flag;
-				// the entered flag and the entity's team are not checked here.
-				if (!IsMineCaptured)
+				// A unit of the player's team entering captures the mine, once until Initialize or
+				// Destroy clears the flag.
+				if (entered && entityEntered.TeamId == triggerZoneTeam && !IsMineCaptured)
 				{
 					IsMineCaptured = true;
 					Context.Me.EventManager.SendEvent(EventId.CrystalMineCaptured, true);

@@ -20,6 +20,7 @@ public class TutorialManager : ManagerBase, ISaveable
 	public override void Initialize()
 	{
 		step = ES2.Exists(Utils.GetPrefTag(DONE_PREF)) && ES2.Load<bool>(Utils.GetPrefTag(DONE_PREF)) ? Step.Done : Step.TrainVillager;
+		isVillagerRequested = false;
 	}
 
 	public override void RegisterEvents()
@@ -76,11 +77,24 @@ public class TutorialManager : ManagerBase, ISaveable
 	{
 		HideStep();
 		step++;
+		if (step == Step.ToggleView && !IsViewToggleOffered())
+		{
+			step++;
+		}
 		if (step == Step.Done)
 		{
 			ES2.Save(true, Utils.GetPrefTag(DONE_PREF));
 		}
 		ShowStep();
+	}
+
+	/// <summary>
+	/// The HUD offers the view toggle only under these settings.
+	/// </summary>
+	private bool IsViewToggleOffered()
+	{
+		return (Utils.IsMobilePlatform() || DebugEngine.Instance.showToggleViewButtonOnNonMobilePlatform) &&
+			DebugEngine.Instance.show3rdPersonControls && !Context.Me.GameplayManager.GameModeObject.IsMultiplayerMode();
 	}
 
 	private void ShowStep()

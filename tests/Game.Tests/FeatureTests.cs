@@ -148,10 +148,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheTutorialAndTheDebugToolsAct()
+		public void TheTutorialEndsWithDefaultSettingsAndTheDebugToolsAct()
 		{
-			TestGame.StartMatch("Peaceful");
+			string dataPath = TestGame.StartMatch("FixedDays");
+			TestGame.Run("wait 1.5", "click Unit", "click Villager", "click Reset");
 			Assert.Contains("TutorialText: Train a villager", TestGame.Screen());
+			TestGame.Run("wait 1.5", "click Unit", "click Villager");
+			Assert.Contains("TutorialText: Build on an empty site", TestGame.Screen());
+			Entity site = Context.Me.TeamManager.GetTeam(TeamID.Friendly).EntityList.First(e => e.TypeId == "buildingSite");
+			TestGame.Run($"tap {site.Position.x} {site.Position.z}", "click Building", "click House", "wait 1.5");
+			TestGame.StartMatch("FixedDays", dataPath);
+			Assert.Contains("TutorialText: \n", TestGame.Screen());
+
 			bool follow = DebugEngine.Instance.followPlayerTopDownView;
 			Context.Me.EventManager.SendEvent(EventId.UIDebugFollowPlayerClicked);
 			Assert.NotEqual(follow, DebugEngine.Instance.followPlayerTopDownView);
@@ -173,6 +181,19 @@ namespace Game.Tests
 			Assert.Equal(TeamID.Friendly, monster.TeamId);
 		}
 	
+
+		[Fact]
+		public void OnlyAUnitOfThePlayersTeamCapturesTheCrystalMine()
+		{
+			TestGame.StartMatch("Peaceful");
+			Entity raider = Context.Me.SpawnManager.SpawnCharacter("charEnemyWarrior", new Vector3(0, 0, 30), TeamID.Enemy);
+			TestGame.Run("wait 1");
+			Assert.False(Context.Me.TriggerZoneManager.IsMineCaptured);
+			raider.Get<HealthComponent>(ComponentType.HealthComponent).KillEntity(null, true);
+			EntityUtils.SetManualDestination(Main.PlayerManager.Player, new Vector3(0, 0, 28));
+			TestGame.Run("wait 12");
+			Assert.Contains("NotificationText: Crystal Mine Captured!", TestGame.Screen());
+		}
 
 		[Fact]
 		public void CreepsSpawnAtTheirPointsAndComeBackAfterDying()

@@ -103,6 +103,7 @@ namespace Game.Tests
 			Console.SetOut(console);
 			Assert.True(won);
 			Assert.Contains("TitleText: Victory!", TestGame.Screen());
+			Assert.Contains("DaysSurvivedText: 2", TestGame.Screen());
 			// The days survived earn their achievements, and only those.
 			Assert.Contains("progress 100 on vikingvillage.achievement.survived.days.1", log.ToString());
 			Assert.DoesNotContain("progress 100 on vikingvillage.achievement.survived.days.5", log.ToString());
@@ -154,6 +155,45 @@ namespace Game.Tests
 			TestGame.Run("click ContinueGame");
 			Assert.False(Context.Me.GameplayManager.HasGameStarted());
 			Assert.False(File.Exists(save));
+
+			// A save cut short fails to load and leaves nothing of itself in the next match.
+			TestGame.StartMatch("FixedDays", dataPath);
+			TestGame.Run("wait 1.5", "click Unit", "click Villager", "click Villager", "click PauseButton", "click Home");
+			File.WriteAllBytes(save, File.ReadAllBytes(save)[..1200]);
+			TestGame.Run("click ContinueGame", "click Start", "click YesNewGame", "click SinglePlayer", "click FixedDays", "click ChooseChief");
+			Assert.Contains("PopulationValue: 3/5", TestGame.Screen());
+		}
+
+		[Fact]
+		public void TheCameraFollowsTheHeroAndResetRestartsTheMatchWithIt()
+		{
+			TestGame.StartMatch("FixedDays");
+			TestGame.Run("wait 5", "click SelectAll", "key LeftShift");
+			Assert.Contains(Main.PlayerManager.Player, Context.Me.SelectionManager.SecondarySelectedEntities);
+			Assert.DoesNotContain("GoldValue: 30/100", TestGame.Screen());
+
+			TestGame.Run("click Unit", "click Villager", "click Villager", "click Reset", "wait 5");
+			Entity hero = Main.PlayerManager.Player;
+			Assert.True(EntityUtils.IsValid(hero));
+			Assert.Contains("FoodValue: 30/100", TestGame.Screen());
+			Vector3 away = hero.Position + new Vector3(8, 0, -8);
+			TestGame.Run($"tap {away.x} {away.z}", "wait 4");
+			Ray ray = Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
+			Assert.True((ray.GetPoint(-ray.origin.y / ray.direction.y) - hero.Position).magnitude < 3f);
+		}
+
+		[Fact]
+		public void TheHeroOrderedOntoAnEnemyTownCenterKeepsAttackingIt()
+		{
+			TestGame.StartMatch("Peaceful");
+			TestGame.Run("wait 5");
+			Entity hero = Main.PlayerManager.Player;
+			Entity townCenter = Context.Me.SpawnManager.SpawnBuilding("buildingTownCenter", hero.Position + new Vector3(-9, 0, 9), TeamID.Enemy);
+			var health = townCenter.Get<HealthComponent>(ComponentType.HealthComponent);
+			TestGame.Run("wait 3", $"tap {townCenter.Position.x} {townCenter.Position.z}");
+			TestGame.Run("wait 8");
+			Assert.Equal(townCenter, hero.Get<TargetComponent>(ComponentType.TargetComponent).ManualTarget);
+			Assert.True(health.CurHealth < health.MaxHealth);
 		}
 	
 

@@ -83,6 +83,34 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnAdOpensEachMatchAfterTheFirstUntilAdsAreRemoved()
+		{
+			string dataPath = TestGame.NewDataPath();
+			File.WriteAllText(Path.Combine(dataPath, "RemoteSettings.json"), "{\"prop_show_ads_before_first_game\": false, \"prop_is_ad_throttling_enabled\": false}");
+			var log = new StringWriter();
+			TextWriter console = System.Console.Out;
+			System.Console.SetOut(log);
+			try
+			{
+				TestGame.StartMatch("Peaceful", dataPath);
+				Assert.DoesNotContain("Ad shown", log.ToString());
+				TestGame.Run("click Reset");
+				Assert.Contains("Ad shown: video", log.ToString());
+
+				Store.ApproveNextPurchase();
+				TestGame.Run("click HeroButton", "click ChooseQueen");
+				Assert.True(DebugEngine.Instance.HasRemovedAd());
+				log.GetStringBuilder().Clear();
+				TestGame.Run("click Reset");
+				Assert.DoesNotContain("Ad shown", log.ToString());
+			}
+			finally
+			{
+				System.Console.SetOut(console);
+			}
+		}
+
+		[Fact]
 		public void OptionsTurnMusicOffAndTheChoiceIsKept()
 		{
 			string dataPath = TestGame.Start();
