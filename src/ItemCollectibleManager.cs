@@ -29,12 +29,14 @@ public class ItemCollectibleManager : ManagerBase, ISaveable
 		if (item.Num < vo.MaxStack)
 		{
 			item.Num++;
+			ApplyHeldItemBuffs();
 			Context.Me.EventManager.SendEvent(EventId.CollectibleItemCollected, (object)item);
 		}
 	}
 
 	/// <summary>
-	/// Uses or drops one of the item; the last one frees its slot.
+	/// Uses or drops one of the item; the last one frees its slot. A used one heals the hero by its
+	/// buff.
 	/// </summary>
 	public void ConsumeDiscardItem(ItemVO vo, bool consume)
 	{
@@ -49,7 +51,50 @@ public class ItemCollectibleManager : ManagerBase, ISaveable
 		{
 			items.Remove(vo.Id);
 		}
+		Entity hero = Context.Me.PlayerContextManager.GetPlayer(TeamId).PlayerManager.Player;
+		if (consume && EntityUtils.IsValid(hero))
+		{
+			hero.Get<HealthComponent>(ComponentType.HealthComponent).Heal(vo.BuffValue);
+		}
+		ApplyHeldItemBuffs();
 		Context.Me.EventManager.SendEvent(EventId.CollectibleItemConsumedDiscarded, (object)item);
+	}
+
+	public override void RegisterEvents()
+	{
+		ObserveEvent(EventId.PlayerEntitySet);
+	}
+
+	public override void OnEvent(EventId eventId, GameEvent args)
+	{
+		if (eventId == EventId.PlayerEntitySet && args.Entity != null && args.Entity.TeamId == TeamId)
+		{
+			ApplyHeldItemBuffs();
+		}
+	}
+
+	/// <summary>
+	/// Each held item that is not used up raises the hero's stat by its buff for every one held.
+	/// </summary>
+	private void ApplyHeldItemBuffs()
+	{
+		Entity hero = Context.Me.PlayerContextManager.GetPlayer(TeamId).PlayerManager.Player;
+		if (!EntityUtils.IsValid(hero))
+		{
+			return;
+		}
+		float attack = 0;
+		float defense = 0;
+		foreach (CollectibleItem item in items.Values)
+		{
+			if (!item.Vo.IsConsumable)
+			{
+				attack += item.Vo.Stat == "Attack" ? item.Vo.BuffValue * item.Num : 0;
+				defense += item.Vo.Stat == "Defense" ? item.Vo.BuffValue * item.Num : 0;
+			}
+		}
+		hero.Get<WeaponComponent>(ComponentType.WeaponComponent).AttackPowerBuff = attack;
+		hero.Get<HealthComponent>(ComponentType.HealthComponent).DefenseBuff = defense;
 	}
 
 	public override void Destroy()
@@ -70,6 +115,7 @@ public class ItemCollectibleManager : ManagerBase, ISaveable
 			items.Add(vo.Id, item);
 			Context.Me.EventManager.SendEvent(EventId.CollectibleItemCollected, (object)item);
 		}
+		ApplyHeldItemBuffs();
 	}
 
 	public void Save(ES2Writer writer)

@@ -10,4 +10,8 @@ public class ItemVO : BaseVO
 	public bool IsConsumable { get; set; }
 	public int MaxStack { get; set; }
 	public float BuffValue { get; set; }
+	/// <summary>
+	/// What the item raises: "Health" when used, "Attack" or "Defense" while held.
+	/// </summary>
+	public string Stat { get; set; }
 }

@@ -54,7 +54,8 @@ public class PopupStatueController : PopupControllerBase
 	private void StartResearch(string researchId)
 	{
 		ResearchComponent research = statue.Get<ResearchComponent>(ComponentType.ResearchComponent);
-		if (research.IsResearchInProgress)
+		// A statue keeps to the one kind it has researched.
+		if (research.IsResearchInProgress || (research.HasResearched && research.ResearchId != researchId))
 		{
 			return;
 		}

@@ -78,6 +78,8 @@ namespace NodeCanvas.Framework
 
 		public Variable<T> GetVariable<T>(string name) =>
 			variables.TryGetValue(name, out var variable) ? variable as Variable<T> : null;
+
+		internal object GetValue(string name) => variables.TryGetValue(name, out var variable) ? variable.objectValue : null;
 	}
 
 	/// <summary>A task field: the value the graph sets for it.</summary>
@@ -553,6 +555,21 @@ namespace FlowCanvas
 
 	public abstract class EventNode : FlowNode
 	{
+	}
+
+	/// <summary>A value node: whether its "Value" is the object the graph's blackboard holds under "Variable",
+	/// as a graph tells an event about its own entity from one about another.</summary>
+	public sealed class IsBlackboardVariableNode : FlowControlNode
+	{
+		ValueInput<object> value;
+		ValueInput<string> variable;
+
+		protected override void RegisterPorts()
+		{
+			value = AddValueInput<object>("Value");
+			variable = AddValueInput<string>("Variable");
+			AddValueOutput<bool>("Result", () => graphBlackboard is Blackboard b && value.value != null && value.value.Equals(b.GetValue(variable.value)));
+		}
 	}
 
 	/// <summary>

@@ -16,32 +16,54 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ResearchAtTheStatueSpendsItsCostAndRaisesTheBonus()
+		public void ResearchAtTheStatueSpendsItsCostRaisesTheBonusAndKeepsToItsKind()
 		{
-			TestGame.StartMatch("NoResource");
+			TestGame.StartMatch("FixedDays");
 			TestGame.Run("wait 5");
-			Vector3 pos = Middle();
-			Entity statue = Context.Me.SpawnManager.SpawnBuilding("buildingStatue", pos, TeamID.Friendly);
-			TestGame.Run("wait 1.5", $"tap {pos.x} {pos.z}", "click ResearchUnitHealth");
-			Assert.True(statue.Get<ResearchComponent>(ComponentType.ResearchComponent).IsResearchInProgress);
-			Assert.Equal(0f, Context.Me.ResearchManager.GetGlobalResearchValue(ResearchType.IncreaseUnitHealth, statue));
+			Vector3 pos = Main.PlayerManager.Player.Position;
+			Entity statueA = Context.Me.SpawnManager.SpawnBuilding("buildingStatue", pos + new Vector3(-6, 0, 6), TeamID.Friendly);
+			Entity statueB = Context.Me.SpawnManager.SpawnBuilding("buildingStatue", pos + new Vector3(6, 0, -6), TeamID.Friendly);
+			var resources = Main.ResourceManager;
+			int before = resources.GetResourceAmount(ResourceType.Stone);
+			TestGame.Run("wait 1.5", $"tap {statueA.Position.x} {statueA.Position.z}", "click ResearchUnitHealth");
+			Assert.Equal(before - 10, resources.GetResourceAmount(ResourceType.Stone));
 			TestGame.Run("wait 10.5");
-			Assert.Equal(20f, Context.Me.ResearchManager.GetGlobalResearchValue(ResearchType.IncreaseUnitHealth, statue));
+			Assert.Equal(20f, Context.Me.ResearchManager.GetGlobalResearchValue(ResearchType.IncreaseUnitHealth, statueA));
 			Entity warrior = Context.Me.SpawnManager.SpawnCharacter("charWarrior", pos, TeamID.Friendly);
 			Assert.Equal(120f, warrior.Get<HealthComponent>(ComponentType.HealthComponent).MaxHealth);
+
+			// Another kind is researched at another statue; the first keeps its own.
+			TestGame.Run("click Close", $"tap {statueB.Position.x} {statueB.Position.z}", "click ResearchUnitSpeed", "wait 10.5",
+				"click Close", $"tap {statueA.Position.x} {statueA.Position.z}", "click ResearchUnitSpeed");
+			var researchA = statueA.Get<ResearchComponent>(ComponentType.ResearchComponent);
+			var researchB = statueB.Get<ResearchComponent>(ComponentType.ResearchComponent);
+			Assert.Equal((ResearchType.IncreaseUnitHealth, 1, false), (researchA.ResearchType, researchA.ResearchLevel, researchA.IsResearchInProgress));
+			Assert.Equal((ResearchType.IncreaseUnitSpeed, 1), (researchB.ResearchType, researchB.ResearchLevel));
 		}
 
 		[Fact]
-		public void AnItemKilledByTheHeroIsCollectedAndCanBeUsedOrDropped()
+		public void ADeerDropsAnItemForTheHeroAndItemsHealOrRaiseTheHero()
 		{
 			TestGame.StartMatch("Peaceful");
+			TestGame.Run("wait 5");
 			Entity hero = Main.PlayerManager.Player;
-			Entity chest = Context.Me.SpawnManager.SpawnCollectibleItem("itemPotion", hero.Position + new Vector3(1, 0, 1), TeamID.Enemy);
-			chest.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(10, hero);
-			TestGame.Run("click Items");
-			Assert.Contains("NumValue: 1/5", TestGame.Screen());
-			TestGame.Run("click UseItemButton");
-			Assert.DoesNotContain("NumValue: 1/5", TestGame.Screen());
+			Entity deer = Context.Me.SpawnManager.SpawnCharacter("charDeer", hero.Position + new Vector3(2, 0, 2), TeamID.HostileNatural);
+			TestGame.Run("wait 0.1");
+			deer.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(100, hero);
+			TestGame.Run("wait 5", "click Items");
+			Assert.Contains("SelectedItemNumValue: 1/", TestGame.Screen());
+
+			// A used potion heals the hero; a held sword raises its attack.
+			TestGame.Run("click DropItemButton", "click Exit");
+			hero.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(100, null);
+			foreach (string itemId in new[] { "itemPotion", "itemSword" })
+			{
+				Entity item = Context.Me.SpawnManager.SpawnCollectibleItem(itemId, hero.Position + new Vector3(1, 0, 1), TeamID.Enemy);
+				item.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(10, hero);
+			}
+			TestGame.Run("click Items", "click UseItemButton", "click Exit", "click Items");
+			Assert.Contains("HeroHealth: 200/250", TestGame.Screen());
+			Assert.Contains("HeroAttack: 23.0 [20.0 + 3.0]", TestGame.Screen());
 		}
 
 		[Fact]
