@@ -60,7 +60,7 @@ namespace Player
 			}
 		}
 
-		/// <summary>Runs one command; false on quit.</summary>
+		/// <summary>Runs one command; false on quit, or once the game has quit.</summary>
 		public static bool Run(string line)
 		{
 			string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -116,7 +116,7 @@ namespace Player
 					Console.Error.WriteLine("unknown command: " + words[0]);
 					break;
 			}
-			return true;
+			return !HostLoop.QuitRequested;
 		}
 
 		static void Press<T>(string name, Func<T, bool> usable, Action<T> press) where T : Component

@@ -10,6 +10,8 @@ public class LocalizationManager
 {
 	private static LocalizationManager instance;
 	private readonly Dictionary<string, Dictionary<string, string>> strings;
+	public const string LANGUAGE_PREF = "pref_language";
+
 	private SystemLanguage language = SystemLanguage.English;
 	private bool isGibberish;
 
@@ -42,9 +44,14 @@ public class LocalizationManager
 		return isGibberish ? Scramble(text) : text;
 	}
 
+	/// <summary>
+	/// The choice is kept for the next start, and ends the gibberish.
+	/// </summary>
 	public void SetLanguage(SystemLanguage language)
 	{
 		this.language = language;
+		isGibberish = false;
+		ES2.Save((int)language, Utils.GetPrefTag(LANGUAGE_PREF));
 		if (Context.Me != null && Context.Me.EventManager != null)
 		{
 			Context.Me.EventManager.SendEvent(EventId.LanguageChanged);

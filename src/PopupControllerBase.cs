@@ -11,4 +11,16 @@ public abstract class PopupControllerBase : ScreenControllerBase
 	{
 		Show(false);
 	}
+
+	/// <summary>
+	/// Opening a popup plays its sound.
+	/// </summary>
+	public override void Show(bool show)
+	{
+		if (show && !IsVisible)
+		{
+			Context.Me.EventManager.SendEvent(EventId.PlaySFX, null, "UIPopup");
+		}
+		base.Show(show);
+	}
 }

@@ -10,7 +10,6 @@ public class PopupLanguageController : PopupControllerBase
 {
     public override void Initialize()
     {
-        // LoadPrefs has an empty body, so this call currently changes nothing.
         LoadPrefs();
 
         AddButtonHandler("English", OnEnglish);
@@ -124,6 +123,11 @@ public class PopupLanguageController : PopupControllerBase
 
     public void LoadPrefs()
     {
+        string tag = Utils.GetPrefTag(LocalizationManager.LANGUAGE_PREF);
+        if (ES2.Exists(tag))
+        {
+            LocalizationManager.Instance.SetLanguage((SystemLanguage)ES2.Load<int>(tag));
+        }
     }
 
     /// <summary>

@@ -28,6 +28,8 @@ public class PopupSingleMultiplayerController : PopupControllerBase
 	private void OnSinglePlayerClicked()
 	{
 		Show(false);
+		// A connection left open by an earlier Multiplayer would make the match an online one.
+		MultiplayerManager.Instance.Disconnect();
 		Context.Me.EventManager.SendEvent(EventId.UINewGamePopupRequested);
 	}
 

@@ -59,6 +59,7 @@ public abstract class ScreenControllerBase : ManagerBase
 	{
 		Button button = Find(buttonName).GetComponent<Button>();
 		button.onClick.RemoveAllListeners();
+		button.onClick.AddListener(() => Context.Me.EventManager.SendEvent(EventId.PlaySFX, null, "UIButtonClick"));
 		button.onClick.AddListener(onClick);
 		buttonDictionary[buttonName] = button;
 		return button;

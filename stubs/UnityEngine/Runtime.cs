@@ -23,6 +23,9 @@ namespace UnityEngine
 		public static RuntimePlatform Platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static bool IsEditor { get; set; }
 
+		/// <summary>Set by Application.Quit: the host closes once the frame ends.</summary>
+		public static bool QuitRequested { get; internal set; }
+
 		public static IEnumerable<GameObject> Roots => roots.ToArray();
 
 		/// <summary>One frame: Start for new behaviours, Update, LateUpdate, then deferred destruction.</summary>
@@ -84,6 +87,7 @@ namespace UnityEngine
 			}
 			roots.Clear();
 			pendingDestroy.Clear();
+			QuitRequested = false;
 			Time.Reset();
 		}
 	}
@@ -152,6 +156,8 @@ namespace UnityEngine
 		public static ApplicationInstallMode installMode => ApplicationInstallMode.Store;
 
 		public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
+
+		public static void Quit() => HostLoop.QuitRequested = true;
 	}
 
 	public struct Resolution
@@ -230,11 +236,16 @@ namespace UnityEngine
 		{
 			if (clip != null)
 			{
-				played.Add(clip);
+				PlayOneShot(clip);
 			}
 		}
 
-		public void PlayOneShot(AudioClip clipToPlay) => played.Add(clipToPlay);
+		/// <summary>Logs the clip: the headless player has no speaker.</summary>
+		public void PlayOneShot(AudioClip clipToPlay)
+		{
+			played.Add(clipToPlay);
+			Console.WriteLine("Audio: play " + clipToPlay.name);
+		}
 	}
 }
 

@@ -106,11 +106,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MusicPlaysAndSoundsFollowTheSfxSetting()
+		public void MusicButtonAndPopupSoundsPlayAndFollowTheSfxSetting()
 		{
 			TestGame.StartMatch("Peaceful");
-			var engineSources = GameObject.Find("Engine").GetComponentsInChildren<AudioSource>();
-			Assert.Contains(engineSources, s => s.Played.Any(clip => clip.name == "menuMusic"));
+			var played = GameObject.Find("Engine").GetComponentsInChildren<AudioSource>().SelectMany(s => s.Played).Select(clip => clip.name).ToList();
+			Assert.Contains("menuMusic", played);
+			Assert.Contains("uiButtonClick", played);
+			Assert.Contains("uiPopup", played);
 
 			TestGame.Run("wait 5");
 			Entity villager = Context.Me.SpawnManager.SpawnCharacter("charVillager", Middle(), TeamID.Friendly);

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
@@ -8,6 +9,13 @@ namespace Game.Tests
 {
 	public class MenuTests
 	{
+		[Fact]
+		public void QuitEndsThePlayer()
+		{
+			TestGame.Start();
+			Assert.False(Player.Program.Run("click QuitGame"));
+		}
+
 		[Fact]
 		public void PauseStopsGameTimeAndResumeRestartsIt()
 		{
@@ -48,13 +56,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ChoosingALanguageChangesTheTextsOnScreen()
+		public void AChosenLanguageChangesTheTextsOnScreenAndIsKept()
 		{
-			TestGame.Start();
+			string dataPath = TestGame.Start();
 			try
 			{
 				TestGame.Run("click Language", "click French", "click Exit", "click Start", "click SinglePlayer");
 				Assert.Contains("Text: Survivre 5 jours", TestGame.Screen());
+
+				// The program starts again with no language in memory and finds the choice kept.
+				typeof(LocalizationManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+				TestGame.Start(dataPath);
+				TestGame.Run("click Start", "click SinglePlayer");
+				Assert.Contains("Text: Survivre 5 jours", TestGame.Screen());
+
+				// A language chosen after gibberish reads plainly.
+				TestGame.Run("click Exit", "click Language", "click Gibberish", "click English", "click Exit", "click Start", "click SinglePlayer");
+				Assert.Contains("Text: Survive 5 days", TestGame.Screen());
 			}
 			finally
 			{

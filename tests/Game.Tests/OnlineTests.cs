@@ -21,6 +21,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SinglePlayerAfterLeavingMultiplayerStartsAnOfflineMatch()
+		{
+			TestGame.Start();
+			TestGame.Run("click Start", "click Multiplayer", "click Exit", "click Start", "click SinglePlayer", "click Peaceful", "click ChooseChief");
+			Assert.False(Context.Me.GameplayManager.GameModeObject.IsMultiplayerMode());
+			Assert.True(EntityUtils.IsValid(Context.Me.PlayerContextManager.GetMainPlayer().PlayerManager.Player));
+		}
+
+		[Fact]
 		public void SameDevice1v1IsOfferedInTheEditorAndStartsBothVillages()
 		{
 			TestGame.Start();
