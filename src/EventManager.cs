@@ -96,14 +96,6 @@ public class EventManager : ManagerBase
 		SendEvent(eventId, args);
 	}
 
-	public void SendEvent(EventId eventId, Entity entity, UnityEngine.Vector3 value)
-	{
-		GameEvent args = GetSharedEvent();
-		args.SetEntity(entity);
-		args.SetVector3Value(value);
-		SendEvent(eventId, args);
-	}
-
 	public void SendEvent(EventId eventId, int value, float floatValue)
 	{
 		GameEvent args = GetSharedEvent();

@@ -21,8 +21,7 @@ namespace DG.Tweening
 
 	public enum LoopType
 	{
-		Restart,
-		Yoyo,
+		Yoyo = 1,
 	}
 
 	public abstract class Tween

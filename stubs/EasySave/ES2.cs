@@ -7,12 +7,15 @@ using UnityEngine;
 
 public static class ES2
 {
+	/// <summary>A file's path: under persistentDataPath unless rooted.</summary>
+	internal static string FullPath(string file) => Path.IsPathRooted(file) ? file : Path.Combine(Application.persistentDataPath, file);
+
 	static void Split(string identifier, out string path, out string tag)
 	{
 		int q = identifier.IndexOf("?tag=");
 		string file = q < 0 ? identifier : identifier.Substring(0, q);
 		tag = q < 0 ? "" : identifier.Substring(q + 5);
-		path = Path.IsPathRooted(file) ? file : Path.Combine(Application.persistentDataPath, file);
+		path = FullPath(file);
 	}
 
 	static Dictionary<string, JsonElement> ReadFile(string path)
@@ -66,7 +69,7 @@ public class ES2Writer : System.IDisposable
 	}
 
 	public static ES2Writer Create(string identifier) =>
-		new ES2Writer(Path.IsPathRooted(identifier) ? identifier : Path.Combine(Application.persistentDataPath, identifier));
+		new ES2Writer(ES2.FullPath(identifier));
 
 	public void Write<T>(T value)
 	{
@@ -103,7 +106,7 @@ public class ES2Reader : System.IDisposable
 	}
 
 	public static ES2Reader Create(string identifier) =>
-		new ES2Reader(Path.IsPathRooted(identifier) ? identifier : Path.Combine(Application.persistentDataPath, identifier));
+		new ES2Reader(ES2.FullPath(identifier));
 
 	public T Read<T>()
 	{

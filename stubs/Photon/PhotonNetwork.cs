@@ -6,8 +6,6 @@ using System;
 public enum ReceiverGroup
 {
 	Others,
-	All,
-	MasterClient,
 }
 
 public class RaiseEventOptions
@@ -21,7 +19,6 @@ public static class PhotonNetwork
 	public delegate void EventCallback(byte eventCode, object content, int senderId);
 
 	public static bool offlineMode { get; set; } = true;
-	public static bool connected { get; private set; }
 	public static bool inRoom { get; private set; }
 	public static bool isMasterClient => offlineMode || inRoom;
 
@@ -34,7 +31,6 @@ public static class PhotonNetwork
 	public static bool ConnectUsingSettings(string gameVersion)
 	{
 		offlineMode = false;
-		connected = true;
 		inRoom = true;
 		Console.WriteLine("Photon: connected, joined a room, waiting for a second player");
 		return true;
@@ -42,7 +38,6 @@ public static class PhotonNetwork
 
 	public static void Disconnect()
 	{
-		connected = false;
 		inRoom = false;
 		offlineMode = true;
 	}

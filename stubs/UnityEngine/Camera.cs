@@ -7,8 +7,6 @@ namespace UnityEngine
 	{
 		Skybox = 1,
 		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4,
 	}
 
 	public struct Ray

@@ -6,25 +6,9 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
 		Escape = 27,
 		Space = 32,
-		Alpha1 = 49,
-		Alpha2 = 50,
-		Alpha3 = 51,
-		A = 97,
-		D = 100,
-		S = 115,
-		W = 119,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276,
 		LeftShift = 304,
-		LeftControl = 306,
 	}
 
 	public static class Input

@@ -32,8 +32,6 @@ namespace UnityEngine
 
 		public static bool operator !=(Object a, Object b) => !(a == b);
 
-		public static implicit operator bool(Object o) => o != null;
-
 		public override bool Equals(object o) => o is Object obj ? this == obj : (o == null && destroyed);
 		public override int GetHashCode() => base.GetHashCode();
 		public override string ToString() => name;
@@ -195,10 +193,6 @@ namespace UnityEngine
 
 		/// <summary>Objects made while an asset loads (a prefab) are not in the scene.</summary>
 		internal bool isAsset;
-
-		public GameObject() : this("New Game Object")
-		{
-		}
 
 		public GameObject(string name)
 		{
@@ -587,8 +581,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 forward => rotation * Vector3.forward;
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
 
 		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 
@@ -611,20 +603,5 @@ namespace UnityEngine
 		}
 
 		public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
-
-		/// <summary>A direct child by name, or a path of names separated by '/'.</summary>
-		public Transform Find(string path)
-		{
-			Transform t = this;
-			foreach (var part in path.Split('/'))
-			{
-				t = t.children.FirstOrDefault(c => c.gameObject.name == part);
-				if (t == null)
-				{
-					return null;
-				}
-			}
-			return t;
-		}
 	}
 }

@@ -85,8 +85,8 @@ namespace UnityEngine
 	public class CapsuleCollider : Collider
 	{
 		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
+		internal float radius { get; set; } = 0.5f;
+		internal float height { get; set; } = 2f;
 		protected override Vector3 LocalCenter => center;
 		protected override Vector3 LocalSize => new Vector3(radius * 2, height, radius * 2);
 	}
@@ -95,7 +95,7 @@ namespace UnityEngine
 	{
 		public Vector3 center { get; set; }
 		public float height { get; set; } = 2f;
-		public float radius { get; set; } = 0.5f;
+		internal float radius { get; set; } = 0.5f;
 		public float stepOffset { get; set; }
 		public float slopeLimit { get; set; }
 		protected override Vector3 LocalCenter => center;
@@ -114,7 +114,6 @@ namespace UnityEngine
 		public float distance { get; internal set; }
 		/// <summary>Null where the ray hit the bare ground plane.</summary>
 		public Collider collider { get; internal set; }
-		public Transform transform => collider == null ? null : collider.transform;
 	}
 
 	public static class Physics
@@ -177,15 +176,12 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Records its parameters and triggers; no clip plays.</summary>
+	/// <summary>Takes its parameters and triggers; no clip plays, so nothing comes of them.</summary>
 	public class Animator : Behaviour
 	{
-		public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-		public readonly List<string> triggers = new List<string>();
-
-		public void SetFloat(string name, float value) => parameters[name] = value;
-		public void SetInteger(string name, int value) => parameters[name] = value;
-		public void SetTrigger(string name) => triggers.Add(name);
-		public void ResetTrigger(string name) => triggers.Remove(name);
+		public void SetFloat(string name, float value) { }
+		public void SetInteger(string name, int value) { }
+		public void SetTrigger(string name) { }
+		public void ResetTrigger(string name) { }
 	}
 }

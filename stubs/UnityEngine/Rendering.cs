@@ -6,9 +6,7 @@ namespace UnityEngine.Rendering
 {
 	public enum AmbientMode
 	{
-		Skybox,
-		Trilight,
-		Flat,
+		Trilight = 1,
 	}
 }
 
@@ -17,15 +15,12 @@ namespace UnityEngine
 	public enum FogMode
 	{
 		Linear = 1,
-		Exponential,
-		ExponentialSquared,
 	}
 
 	public enum LightShadows
 	{
 		None,
 		Hard,
-		Soft,
 	}
 
 	public static class RenderSettings

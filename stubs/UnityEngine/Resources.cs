@@ -19,7 +19,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<(Type, string), Object> cache = new Dictionary<(Type, string), Object>();
 
-		public static string Root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+		static readonly string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		public static T Load<T>(string path) where T : Object
 		{

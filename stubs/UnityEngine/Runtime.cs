@@ -14,10 +14,10 @@ namespace UnityEngine
 		internal static bool loadingAsset;
 
 		/// <summary>Run after each frame's LateUpdate and destruction; input resets here.</summary>
-		public static event Action FrameEnded;
+		internal static event Action FrameEnded;
 
 		/// <summary>Run after Update with the frame's game time (plug-ins that animate: tweens).</summary>
-		public static event Action<float> Ticked;
+		internal static event Action<float> Ticked;
 
 		public static string PersistentDataPath { get; set; } = System.IO.Path.GetTempPath();
 		public static RuntimePlatform Platform { get; set; } = RuntimePlatform.LinuxPlayer;
@@ -95,26 +95,21 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float timeScale { get; set; } = 1f;
-		public static int frameCount { get; private set; }
 
 		internal static void Advance(float dt)
 		{
-			unscaledDeltaTime = dt;
 			unscaledTime += dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
-			frameCount++;
 		}
 
 		internal static void Reset()
 		{
-			deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
+			deltaTime = time = unscaledTime = 0f;
 			timeScale = 1f;
-			frameCount = 0;
 		}
 	}
 
@@ -129,8 +124,6 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
 		IPhonePlayer = 8,
 		Android = 11,
 		LinuxPlayer = 13,
@@ -138,12 +131,8 @@ namespace UnityEngine
 
 	public enum ApplicationInstallMode
 	{
-		Unknown,
-		Store,
-		DeveloperBuild,
-		Adhoc,
-		Enterprise,
-		Editor,
+		Store = 1,
+		Adhoc = 3,
 	}
 
 	public static class Application

@@ -6,9 +6,8 @@ namespace UnityEngine.Advertisements
 {
 	public enum ShowResult
 	{
-		Failed,
-		Skipped,
-		Finished,
+		Skipped = 1,
+		Finished = 2,
 	}
 
 	public class ShowOptions

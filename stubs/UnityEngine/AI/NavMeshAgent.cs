@@ -34,11 +34,10 @@ namespace UnityEngine.AI
 		public float speed { get; set; } = 3.5f;
 		public float angularSpeed { get; set; } = 120f;
 		public float stoppingDistance { get; set; } = 0.1f;
-		public bool isStopped { get; set; }
-		public bool hasPath { get; private set; }
+		bool hasPath;
+		Vector3 destination;
 		public bool pathPending => false;
 		public bool isOnNavMesh => true;
-		public Vector3 destination { get; set; }
 
 		public float remainingDistance
 		{
@@ -65,7 +64,7 @@ namespace UnityEngine.AI
 
 		void Move(float dt)
 		{
-			if (!hasPath || isStopped)
+			if (!hasPath)
 			{
 				return;
 			}

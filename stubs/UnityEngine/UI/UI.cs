@@ -18,7 +18,6 @@ namespace UnityEngine.Events
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) => listeners.Add(call);
-		public void RemoveListener(UnityAction call) => listeners.Remove(call);
 		public void RemoveAllListeners() => listeners.Clear();
 
 		public void Invoke()
@@ -35,7 +34,6 @@ namespace UnityEngine.Events
 		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
 		public void RemoveAllListeners() => listeners.Clear();
 
 		public void Invoke(T0 arg0)
@@ -120,8 +118,6 @@ namespace UnityEngine.UI
 
 	public class ToggleGroup : UIBehaviour
 	{
-		public bool allowSwitchOff { get; set; }
-
 		/// <summary>The toggles below the group that belong to it.</summary>
 		internal IEnumerable<Toggle> Toggles => System.Linq.Enumerable.Where(gameObject.GetComponentsInChildren<Toggle>(), t => t.group == this);
 
@@ -145,7 +141,7 @@ namespace UnityEngine.UI
 			set => groupValue = value;
 		}
 
-		/// <summary>Turning one toggle of a group on turns the others off.</summary>
+		/// <summary>Turning one toggle of a group on turns the others off; a group's toggle stays on.</summary>
 		public bool isOn
 		{
 			get => isOnValue;
@@ -155,7 +151,7 @@ namespace UnityEngine.UI
 				{
 					return;
 				}
-				if (!value && groupValue != null && !groupValue.allowSwitchOff)
+				if (!value && groupValue != null)
 				{
 					return;
 				}
