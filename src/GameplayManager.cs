@@ -178,8 +178,8 @@ public class GameplayManager : ManagerBase, ISaveable
 			Days = 0;
 			Context.Me.DayNightManager.Reset();
 		}
-		// The player's very first match opens with an ad only where the settings ask for it.
-		if (DebugEngine.Instance.showAdsBeforeFirstGame || Context.Me.StatsManager.GetAllTimeStat(StatsManager.STAT_GAMES_STARTED) > 0)
+		// The first match since the start opens with an ad only where the settings ask for it.
+		if (DebugEngine.Instance.showAdsBeforeFirstGame || Context.Me.StatsManager.GetCurrentStat(StatsManager.STAT_GAMES_STARTED) > 0)
 		{
 			DebugEngine.Instance.ShowAd(true);
 		}
