@@ -140,8 +140,7 @@ namespace Game.Tests
 
 			// The mouse wheel zooms the top-down view.
 			float size = Camera.main.orthographicSize;
-			Input.HostScroll(-2);
-			TestGame.Run("wait 0.1");
+			TestGame.Run("scroll -2");
 			Assert.True(Camera.main.orthographicSize > size);
 		}
 
