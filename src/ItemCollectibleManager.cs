@@ -9,6 +9,11 @@ public class ItemCollectibleManager : ManagerBase, ISaveable
 
 	public TeamID TeamId { get; private set; }
 
+	private Entity Hero
+	{
+		get { return Context.Me.PlayerContextManager.GetPlayer(TeamId).PlayerManager.Player; }
+	}
+
 	public void Setup(TeamID teamId, PlayerContext playerContext)
 	{
 		TeamId = teamId;
@@ -51,10 +56,9 @@ public class ItemCollectibleManager : ManagerBase, ISaveable
 		{
 			items.Remove(vo.Id);
 		}
-		Entity hero = Context.Me.PlayerContextManager.GetPlayer(TeamId).PlayerManager.Player;
-		if (consume && EntityUtils.IsValid(hero))
+		if (consume && EntityUtils.IsValid(Hero))
 		{
-			hero.Get<HealthComponent>(ComponentType.HealthComponent).Heal(vo.BuffValue);
+			Hero.Get<HealthComponent>(ComponentType.HealthComponent).Heal(vo.BuffValue);
 		}
 		ApplyHeldItemBuffs();
 		Context.Me.EventManager.SendEvent(EventId.CollectibleItemConsumedDiscarded, (object)item);
@@ -78,7 +82,7 @@ public class ItemCollectibleManager : ManagerBase, ISaveable
 	/// </summary>
 	private void ApplyHeldItemBuffs()
 	{
-		Entity hero = Context.Me.PlayerContextManager.GetPlayer(TeamId).PlayerManager.Player;
+		Entity hero = Hero;
 		if (!EntityUtils.IsValid(hero))
 		{
 			return;
