@@ -35,7 +35,7 @@ public abstract class GameModeBase
 	public virtual bool ShouldGetSpawnPositionsFromLevel() { return true; }
 	public virtual Vector3 GetPirateBasePos() { return new Vector3(-60f, 0f, 60f); }
 	public virtual Vector3 GetBarbarianBasePos() { return new Vector3(60f, 0f, 60f); }
-	public virtual Vector3 GetGangFightPos() { return new Vector3(0f, 0f, 60f); }
+	public virtual Vector3 GetGangFightPos() { return new Vector3(0f, 0f, 95f); }
 
 	/// <summary>
 	/// Where a team's village stands: the local player's south of the middle, the enemy's north.

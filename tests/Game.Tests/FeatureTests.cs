@@ -196,12 +196,14 @@ namespace Game.Tests
 		{
 			TestGame.StartMatch("Peaceful");
 			Entity monster = Context.Me.SpawnManager.SpawnCharacter("charMonster", new Vector3(44, 0, -12), TeamID.FriendlyNeutral);
+			Entity deer = Context.Me.SpawnManager.SpawnCharacter("charDeer", new Vector3(-40, 0, 10), TeamID.HostileNatural);
 			Entity hero = Main.PlayerManager.Player;
 			EntityUtils.SetManualDestination(hero, new Vector3(40, 0, -10));
 			TestGame.Run("wait 12");
 			Assert.Contains("[TriggerZoneButton]", TestGame.Screen());
 			TestGame.Run("click TriggerZoneButton");
 			Assert.Equal(TeamID.Friendly, monster.TeamId);
+			Assert.Equal(TeamID.HostileNatural, deer.TeamId);
 		}
 	
 
