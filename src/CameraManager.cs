@@ -261,18 +261,16 @@ public class CameraManager : ManagerBase {
 
             Vector3 position;
             // A zero saved position means the first-person view was never entered. In that case,
-            // or when following the player, the fixed offset is used instead of the position saved
-            // before first person.
+            // or when following the player, the fixed offset from the initial position is used
+            // instead of the position saved before first person, which already holds that offset.
             if (isFollowing || lastOrthoCamPos == Vector3.zero)
             {
-                position = CAMERA_POSITION;
+                position = CAMERA_POSITION + initialPosition;
             }
 			else
             {
                 position = lastOrthoCamPos;
             }
-
-			position = position + initialPosition;
 
 			cameraGO.transform.position = GetClampedPosition(position);
 		} else {

@@ -115,6 +115,9 @@ public class CapturableComponent : EntityComponentBase {
                 type = CharacterType.BountyHunter;
                 eventId = EventId.BountyHunterHired;
                 break;
+            default:
+                // Other zones capture nothing.
+                return;
         }
 
         // The zone id is checked before this test, so an already captured entity ignores the zone

@@ -69,33 +69,32 @@ public class CharacterResourceComponent : EntityComponentBase {
     }
 
     private void ShowResourceItem(bool show) {
-        Vector3 pos = Vector3.zero;
+        // Without its item model the villager puts the item down where it stands.
+        Vector3 pos = Entity.Position;
         Quaternion rot = Quaternion.identity;
         switch (ResourceType) {
             case ResourceType.Food: {
                 if (itemFoodGO != null) {
                     itemFoodGO.SetActive(show);
+                    pos = itemFoodGO.transform.position;
+                    rot = itemFoodGO.transform.rotation;
                 }
-                // The item's transform is read even when the item is null, so every type that is
-                // handled needs its item model.
-                pos = itemFoodGO.transform.position;
-                rot = itemFoodGO.transform.rotation;
                 break;
             }
             case ResourceType.Wood: {
                 if (itemWoodGO != null) {
                     itemWoodGO.SetActive(show);
+                    pos = itemWoodGO.transform.position;
+                    rot = itemWoodGO.transform.rotation;
                 }
-                pos = itemWoodGO.transform.position;
-                rot = itemWoodGO.transform.rotation;
                 break;
             }
             case ResourceType.Stone: {
                 if (itemStoneGO != null) {
                     itemStoneGO.SetActive(show);
+                    pos = itemStoneGO.transform.position;
+                    rot = itemStoneGO.transform.rotation;
                 }
-                pos = itemStoneGO.transform.position;
-                rot = itemStoneGO.transform.rotation;
                 break;
             }
             default:

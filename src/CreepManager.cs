@@ -130,6 +130,12 @@ public class CreepManager : ManagerBase, ISaveable
     /// </summary>
     void GetMobPoints(GameObject rootGO)
     {
+        // A level may lack a gang root.
+        if (rootGO == null)
+        {
+            return;
+        }
+
         for (int i = 0; i < rootGO.transform.childCount; i++)
         {
             Transform child = rootGO.transform.GetChild(i);
@@ -322,8 +328,8 @@ public class CreepManager : ManagerBase, ISaveable
             Context.Me.LevelManager.TryGetRandomSpawnPos(out spawnPos);
         }
         var ngin = mob.isBuilding ?
-           Context.Me.SpawnManager.SpawnBuilding(mob.EntityTypeId, mob.transform.position, 0f, false, mob.TeamId) :
-           Context.Me.SpawnManager.SpawnCharacter(mob.EntityTypeId, mob.transform.position, mob.TeamId);
+           Context.Me.SpawnManager.SpawnBuilding(mob.EntityTypeId, spawnPos, 0f, false, mob.TeamId) :
+           Context.Me.SpawnManager.SpawnCharacter(mob.EntityTypeId, spawnPos, mob.TeamId);
 
         mob.Entity = ngin;
 

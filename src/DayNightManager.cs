@@ -217,13 +217,14 @@ public class DayNightManager : ManagerBase, ISaveable, IPrefsSaveable
     public float GetElapsedSecondsInCurrentPeriod()
     {
         var elapsedSeconds = 0f;
+        // Each period covers half the cycle.
         if (IsDay)
         {
-            elapsedSeconds = secondsInADay * currentTimeOfDay;
+            elapsedSeconds = secondsInADay * currentTimeOfDay / END_OF_WHOLE_DAY;
         }
         else
         {
-            elapsedSeconds = secondsInANight * (currentTimeOfDay - END_OF_WHOLE_DAY);
+            elapsedSeconds = secondsInANight * (currentTimeOfDay - END_OF_WHOLE_DAY) / END_OF_WHOLE_DAY;
         }
 
         return elapsedSeconds;

@@ -100,24 +100,24 @@ public class EntityCharacterFactory : EntityFactory
     }
 
     /// <summary>
-    /// Adds the debug increases, then caps both values. The cap is never below the row's own value,
-    /// and a cap of 0 or less means no cap. Example: attack 20 + 15 with cap 30 gives 30; with cap
+    /// Adds the debug increases, then caps both values. A cap of 0 or less means no cap, and a cap
+    /// is never below the row's own value. Example: attack 20 + 15 with cap 30 gives 30; with cap
     /// 25 and row attack 28 the cap becomes 28.
     /// </summary>
     private static float ConfigureEnemyAndHostileEntity(float attack, ref float health, EntityVO row)
     {
         attack += DebugEngine.Instance.enemyAttackIncrease;
         float maxAttack = (!Context.Me.GameplayManager.IsDifficultyHard()) ? DebugEngine.Instance.enemyMaxAttack : DebugEngine.Instance.enemyMaxAttackHard;
-        maxAttack = Mathf.Max(maxAttack, (float)row.Attack);
         if (maxAttack > 0f)
         {
+            maxAttack = Mathf.Max(maxAttack, (float)row.Attack);
             attack = Mathf.Min(attack, maxAttack);
         }
         health += DebugEngine.Instance.enemyHealthIncrease;
         float maxHealth = (!Context.Me.GameplayManager.IsDifficultyHard()) ? DebugEngine.Instance.enemyMaxHealth : DebugEngine.Instance.enemyMaxHealthHard;
-        maxHealth = Mathf.Max(maxHealth, (float)row.Health);
         if (maxHealth > 0f)
         {
+            maxHealth = Mathf.Max(maxHealth, (float)row.Health);
             health = Mathf.Min(health, maxHealth);
         }
         return attack;

@@ -60,14 +60,12 @@ public class GameEvent
 		this.FloatValue = value;
 	}
 
-	/// <summary>
-	/// FloatValue is not cleared here, so a reused event keeps its old float.
-	/// </summary>
 	public void Reset()
 	{
 		this.Entity = null;
 		this.Cookie = null;
 		this.IntValue = 0;
+		this.FloatValue = 0f;
 		this.StringValue = null;
 		this.BoolValue = false;
 		this.Vector3Value = Vector3.zero;

@@ -201,7 +201,8 @@ public class ProjectileMoveComponent : EntityComponentBase
         Vector3 displacementXZ = new Vector3(targetPos.x - startPos.x, 0, targetPos.z - startPos.z);
 
         // Time to rise h plus time to fall from the apex to the target height, with gravity
-        // negative. If the target sits higher than h, the second root is NaN.
+        // negative. The apex is kept at least 0.1 above a target that sits higher than h.
+        h = Mathf.Max(h, displacementY + 0.1f);
         time = Mathf.Sqrt(-2 * h / gravity) + Mathf.Sqrt(2 * (displacementY - h) / gravity);
         Vector3 velocityY = Vector3.up * Mathf.Sqrt(-2 * gravity * h);
         Vector3 velocityXZ = displacementXZ / time;

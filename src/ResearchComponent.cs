@@ -199,14 +199,15 @@ public class ResearchComponent : EntityComponentBase
 		{
 			return;
 		}
-		if (this.ResearchTimer < this.ResearchTime)
+		if (this.IsResearchInProgress)
 		{
 			this.ResearchTimer += dt;
 			if (this.ResearchTimer >= this.ResearchTime)
 			{
-				// Clamping to ResearchTime makes PercentComplete exactly 1, so the completion
-				// check below passes, and the level rises only once per run.
-				this.ResearchTimer = this.ResearchTime;
+				// Clamping to ResearchTime (or to the 0.01 that PercentComplete uses for a zero
+				// duration) makes PercentComplete exactly 1, so the completion check below passes,
+				// and the level rises only once per run.
+				this.ResearchTimer = Mathf.Max(this.ResearchTime, 0.01f);
 				this.CheckIfResearchCompleted();
 			}
 		}

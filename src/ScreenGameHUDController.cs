@@ -175,7 +175,7 @@ public class ScreenGameHUDController : ScreenControllerBase
 
     private void SendStanceChangedEvent(StanceType stanceType) {
         Entity selectedEntity = Context.Me.SelectionManager.SelectedEntity;
-        if (EntityUtils.IsValid(selectedEntity)) {
+        if (!isSettingStanceToggles && EntityUtils.IsValid(selectedEntity)) {
             // The stance event object is a shared instance taken from the cookie manager. Its
             // parameters must be set right before each send.
             StanceChangeEvent stanceChangeEvent = Context.Me.CookieManager.StanceChangeEvent;
@@ -375,10 +375,6 @@ public class ScreenGameHUDController : ScreenControllerBase
         // Guards against a zero-length period so the division never yields NaN or infinity; with a
         // total of 0 the elapsed seconds are divided by 1 instead.
         float normalizedProgress = elapsed / (total > 0 ? total : 1);
-        // Progress is doubled and then clamped, so the bar is full at the halfway point of the
-        // period. For example, with a 120 s period, 30 s elapsed gives 0.25 * 2 = 0.5, and
-        // anything from 60 s onward gives 1.
-        normalizedProgress *= 2;
         normalizedProgress = Mathf.Clamp01(normalizedProgress);
 
         SetImageFillAmount("ShipProgressBar", normalizedProgress);
@@ -411,9 +407,9 @@ public class ScreenGameHUDController : ScreenControllerBase
     void ShowSelectedUnitOptions(bool show) {
         Entity selectedEntity = Context.Me.SelectionManager.SelectedEntity;
 
-        bool isSelectedEntityMassSelectable = Context.Me.SelectionManager.IsEntityMassSelectable(selectedEntity, false);
+        bool isSelectedEntityMassSelectable = Context.Me.SelectionManager.IsEntityMassSelectable(selectedEntity, true);
 
-        bool showSelectedUnitOptions = false;
+        bool showSelectedUnitOptions = show && isSelectedEntityMassSelectable;
         selectedUnitOptions.SetActive(showSelectedUnitOptions);
 
         if (showSelectedUnitOptions)
@@ -445,11 +441,12 @@ public class ScreenGameHUDController : ScreenControllerBase
             StanceComponent stanceComponent = selectedEntity.Get<StanceComponent>(ComponentType.StanceComponent);
             StanceType stanceType = stanceComponent.StanceType;
 
-            // Setting isOn through code raises onValueChanged, so the handler that turns on can
-            // send a stance request for the stance the entity already has.
+            // Setting isOn through code raises onValueChanged; the handlers send no request then.
+            isSettingStanceToggles = true;
             toggleStanceAggressive.isOn = stanceType == StanceType.DefaultWander;
             toggleStanceStandGround.isOn = stanceType == StanceType.StandGround;
             toggleStanceFollow.isOn = stanceType == StanceType.FollowTeamLeader;
+            isSettingStanceToggles = false;
         }
     }
 
@@ -524,8 +521,7 @@ public class ScreenGameHUDController : ScreenControllerBase
                 float specialAttackButtonX = isThirdPersonView ? -201f : -58f;
                 buttonDictionary["SpecialAttackButton"].GetComponent<RectTransform>().anchoredPosition = new Vector3(specialAttackButtonX, 47.6f, 0);
 
-                bool onMobile = false;
-                Utils.IsEditorOrNonMobilePlatform();
+                bool onMobile = !Utils.IsEditorOrNonMobilePlatform();
                 thumbstickContainer.SetActive(Context.Me.GameplayManager.IsThirdPersonView() && !onMobile);
 
                 if (thumbstickContainer.activeSelf)
@@ -993,6 +989,7 @@ public class ScreenGameHUDController : ScreenControllerBase
     private Toggle toggleStanceAggressive;
     private Toggle toggleStanceStandGround;
     private Toggle toggleStanceFollow;
+    private bool isSettingStanceToggles;
 
     const float INNER_CIRLCE_DIST = 0.15f;
 

@@ -167,8 +167,8 @@ public class ScreenHealthBarController : ScreenControllerBase
 		}
 		else
 		{
+			// A pooled bar stays hidden until UpdateHealthBar shows it and starts its timer.
 			entityHealthbarWrapper = healthbarPool.Pop();
-			entityHealthbarWrapper.HealthBarGO.SetActive(true);
 		}
 		if (!isCached)
 		{

@@ -466,7 +466,7 @@ public class SelectionManager : ManagerBase
 
     /// <summary>
     /// Only valid, selectable, on-screen non-villager characters qualify. Passing true for
-    /// excludePlayer is the only way the player character can qualify; passing false keeps it out.
+    /// excludePlayer keeps the player character out.
     /// </summary>
     public bool IsEntityMassSelectable(Entity entity, bool excludePlayer = false)
     {
@@ -474,7 +474,7 @@ public class SelectionManager : ManagerBase
         
         if (EntityUtils.IsValid(entity) && entity.IsSelectable() && entity.IsCharacter() && !entity.IsVillager())
         {
-            if (excludePlayer || (!excludePlayer && !entity.IsPlayer))
+            if (!excludePlayer || (excludePlayer && !entity.IsPlayer))
             {
                 if (EntityUtils.IsEntityOnScreen(entity))
                 {

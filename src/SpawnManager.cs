@@ -220,13 +220,13 @@ public class SpawnManager : ManagerBase
 
 	private void ProcessSpawnInfoList()
 	{
-		// Entries are never removed here, so each queued entry is handled again on every pass,
-		// even after its owner is found.
+		// An entry is handled again on every pass until its owner is found.
 		for (int i = 0; i < spawnInfoList.Count; i++)
 		{
 			SpawnInfoObject info = spawnInfoList[i];
 			HandleSpawnType(info.Entity, info.SpawnTypeNum, info.Cookie, true);
 		}
+		spawnInfoList.RemoveAll(info => EntityFactory.EntityDictionary.ContainsKey((int)info.Cookie));
 	}
 
 	private struct SpawnInfoObject

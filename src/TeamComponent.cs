@@ -109,9 +109,9 @@ public class TeamComponent : EntityComponentBase
 			float sqrMagnitude = (this.ClosestAttackedTeammate.Position - base.Entity.Position).sqrMagnitude;
 			float sqrMagnitude2 = (teammate.Position - base.Entity.Position).sqrMagnitude;
 			bool flag = true;
-			// A non-building teammate under attack keeps priority over a building, whatever the
+			// A non-building teammate under attack takes over from a building, whatever the
 			// distances.
-			if (!EntityUtils.IsBuilding(this.ClosestAttackedTeammate) && EntityUtils.IsBuilding(teammate))
+			if (EntityUtils.IsBuilding(this.ClosestAttackedTeammate) && !EntityUtils.IsBuilding(teammate))
 			{
 				flag = false;
 			}

@@ -1,3 +1,4 @@
+using System.Linq;
 using Shared;
 using UnityEngine;
 using Xunit;
@@ -68,6 +69,45 @@ namespace Game.Tests
 			Assert.True(projectiles >= 2);
 			Assert.True(targetHits > 0);
 			Assert.True(towerHits > 0);
+
+			// A cannon ball at a near target above its apex still lands.
+			Entity ball = EntityFactory.CreateEntity("projectileCannonBall", EntityType.Projectile, TeamID.Neutral, Vector3.up, Quaternion.identity);
+			EntityProjectileFactory.SetExtraParams(ball, Vector3.up, new Vector3(1, 4, 1), null, turret, 10);
+			TestGame.Run("wait 1");
+			Assert.False(ball.IsActive);
+		}
+
+		[Fact]
+		public void ADamagedUnitNearbyCountsBeforeAFartherDamagedBuilding()
+		{
+			StartWorld();
+			Entity mill = Spawn.SpawnBuilding("buildingLumberMill", new Vector3(-40, 0, -40), TeamID.Friendly);
+			Entity unit = Spawn.SpawnCharacter("charWarrior", new Vector3(-37, 0, -40), TeamID.Friendly);
+			Entity farMill = Spawn.SpawnBuilding("buildingLumberMill", new Vector3(0, 0, -40), TeamID.Friendly);
+			Entity raider = Spawn.SpawnCharacter("charEnemyWarrior", new Vector3(-80, 0, 40), TeamID.Enemy);
+			unit.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(1, raider);
+			TestGame.Run("wait 4.2");
+			farMill.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(1, raider);
+			Assert.Equal(unit, mill.Get<TeamComponent>(ComponentType.TeamComponent).ClosestAttackedTeammate);
+		}
+
+		[Fact]
+		public void AHealthBarShowsOnDamageAndHidesAgain()
+		{
+			StartWorld();
+			Ray ray = Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
+			Entity warrior = Spawn.SpawnCharacter("charWarrior", ray.GetPoint(-ray.origin.y / ray.direction.y), TeamID.Friendly);
+			Transform bars = GameObject.Find("HealthBarContainer").transform;
+			int Shown() => Enumerable.Range(0, bars.childCount).Count(i => bars.GetChild(i).gameObject.activeSelf);
+			// The second time the bar comes from the pool.
+			for (int round = 0; round < 2; round++)
+			{
+				warrior.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(10, null);
+				TestGame.Run("wait 1.5");
+				Assert.Equal(1, Shown());
+				TestGame.Run("wait 6");
+				Assert.Equal(0, Shown());
+			}
 		}
 
 		[Fact]
@@ -107,10 +147,19 @@ namespace Game.Tests
 			Spawn.SpawnBuilding("buildingLumberMill", new Vector3(0, 0, 0), TeamID.Friendly);
 			Spawn.SpawnBuilding("buildingTree", new Vector3(8, 0, 0), TeamID.Friendly);
 			Spawn.SpawnCharacter("charVillager", new Vector3(2, 0, 2), TeamID.Friendly);
+			// A villager turns to its site before it starts to gather.
+			int started = 0, facing = 0;
+			Context.Me.EventManager.RegisterObserver(EventId.ResourceCollectionStarted, (id, args) =>
+			{
+				started++;
+				facing += EntityUtils.IsPositionInFront(args.Entity, args.Entity.Get<CharacterResourceComponent>(ComponentType.CharacterResourceComponent).ResourceSiteEntity.Position, 0.98f) ? 1 : 0;
+			});
 
 			TestGame.Run("wait 30");
 
 			Assert.True(resources.GetResourceAmount(ResourceType.Wood) > woodBefore);
+			Assert.True(started > 0);
+			Assert.Equal(started, facing);
 		}
 	
 

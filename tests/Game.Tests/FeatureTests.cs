@@ -39,6 +39,12 @@ namespace Game.Tests
 			var researchB = statueB.Get<ResearchComponent>(ComponentType.ResearchComponent);
 			Assert.Equal((ResearchType.IncreaseUnitHealth, 1, false), (researchA.ResearchType, researchA.ResearchLevel, researchA.IsResearchInProgress));
 			Assert.Equal((ResearchType.IncreaseUnitSpeed, 1), (researchB.ResearchType, researchB.ResearchLevel));
+
+			// A research of no duration completes at once.
+			researchB.ResearchTime = 0;
+			researchB.StartResearch();
+			TestGame.Run("wait 0.1");
+			Assert.Equal((2, false), (researchB.ResearchLevel, researchB.IsResearchInProgress));
 		}
 
 		[Fact]
@@ -138,6 +144,17 @@ namespace Game.Tests
 			TestGame.Run("click PlayerViewToggle");
 			Assert.True(Camera.main.orthographic);
 
+			// With the follow camera off and the hero gone, the top-down view comes back where it was.
+			Context.Me.EventManager.SendEvent(EventId.UIDebugFollowPlayerClicked);
+			Main.PlayerManager.Player.Get<HealthComponent>(ComponentType.HealthComponent).TakeDamage(10000, null);
+			Entity warrior = Context.Me.SpawnManager.SpawnCharacter("charWarrior", Middle(), TeamID.Friendly);
+			TestGame.Run("wait 0.5", $"tap {warrior.Position.x} {warrior.Position.z}");
+			Vector3 before = Camera.main.transform.position;
+			TestGame.Run("click PlayerViewToggle");
+			Assert.False(Camera.main.orthographic);
+			TestGame.Run("click PlayerViewToggle");
+			Assert.Equal(before, Camera.main.transform.position);
+
 			// The mouse wheel zooms the top-down view.
 			float size = Camera.main.orthographicSize;
 			TestGame.Run("scroll -2");
@@ -224,7 +241,15 @@ namespace Game.Tests
 		public void CreepsSpawnAtTheirPointsAndComeBackAfterDying()
 		{
 			TestGame.StartMatch("Peaceful");
+			// Creeps outside the gangs spawn at the level's spawn points.
+			var loners = new System.Collections.Generic.List<Vector3>();
+			Context.Me.EventManager.RegisterObserver(EventId.EntityInitialized, (id, args) =>
+			{
+				if (new[] { "charDeer", "charMonster", "charBountyHunter" }.Contains(args.Entity.TypeId)) loners.Add(args.Entity.Position);
+			});
 			TestGame.Run("wait 45");
+			Assert.NotEmpty(loners);
+			Assert.All(loners, p => Assert.Contains(p, new[] { new Vector3(-30, 0, 30), new Vector3(30, 0, 30), new Vector3(0, 0, 45) }));
 			var pirates = Context.Me.TeamManager.GetTeam(TeamID.Hostile).EntityList.Where(e => e.TypeId == "charPirate").ToList();
 			Assert.NotEmpty(pirates);
 			foreach (Entity pirate in pirates)

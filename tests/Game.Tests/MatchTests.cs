@@ -137,6 +137,20 @@ namespace Game.Tests
 			TestGame.StartMatch("Infinite", dataPath);
 			TestGame.Run("wait 9");
 			Assert.Contains("ShipProgressText: days: 2", TestGame.Screen());
+			// Enemies grow stronger each day; the default cap of -1 means no cap.
+			Entity enemy = Context.Me.SpawnManager.SpawnCharacter("charEnemyWarrior", Vector3.zero, TeamID.Enemy);
+			Assert.True(DebugEngine.Instance.enemyAttackIncrease > 0);
+			Assert.Equal(10 + DebugEngine.Instance.enemyAttackIncrease, enemy.Get<WeaponComponent>(ComponentType.WeaponComponent).BaseAttackPower);
+			Assert.Equal(90 + DebugEngine.Instance.enemyHealthIncrease, enemy.Get<HealthComponent>(ComponentType.HealthComponent).MaxHealth);
+			// A period's elapsed seconds run up to its whole length.
+			DayNightManager dayNight = Context.Me.DayNightManager;
+			float mostElapsed = 0;
+			for (int frame = 0; frame < 60; frame++)
+			{
+				TestGame.Run("wait 0.03");
+				mostElapsed = Math.Max(mostElapsed, dayNight.GetElapsedSecondsInCurrentPeriod() / dayNight.GetTotalSecondsInCurrentPeriod());
+			}
+			Assert.True(mostElapsed > 0.9f);
 			Context.Me.GameplayManager.EndGame(false);
 			Assert.Equal(2, DebugEngine.Instance.InfiniteModeDaysSurvived);
 		}
@@ -169,7 +183,7 @@ namespace Game.Tests
 		{
 			TestGame.StartMatch("FixedDays");
 			TestGame.Run("wait 5", "click SelectAll", "key LeftShift");
-			Assert.Contains(Main.PlayerManager.Player, Context.Me.SelectionManager.SecondarySelectedEntities);
+			Assert.DoesNotContain(Main.PlayerManager.Player, Context.Me.SelectionManager.SecondarySelectedEntities);
 			Assert.DoesNotContain("GoldValue: 30/100", TestGame.Screen());
 
 			TestGame.Run("click Unit", "click Villager", "click Villager", "click Reset", "wait 5");
@@ -212,8 +226,7 @@ namespace Game.Tests
 			Entity archer = spawn.SpawnCharacter("charArcherWoman", middle + new Vector3(-3, 0, 0), TeamID.Friendly);
 			SelectionManager selection = Context.Me.SelectionManager;
 
-			TestGame.Run("wait 0.5", $"tap {w1.Position.x} {w1.Position.z}");
-			Context.Me.EventManager.SendEvent(EventId.UIHUDSelectSimilarUnitsButtonClicked);
+			TestGame.Run("wait 0.5", $"tap {w1.Position.x} {w1.Position.z}", "click SelectSimilar");
 			Assert.Equal(new[] { w1, w2 }.OrderBy(e => e.EntityNumber), selection.SecondarySelectedEntities.OrderBy(e => e.EntityNumber));
 
 			// A drag with rectangle selection on picks the units inside it.

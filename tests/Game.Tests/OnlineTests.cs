@@ -15,6 +15,20 @@ namespace Game.Tests
 			TestGame.Run("click Start", "click Multiplayer", "click ChooseChief");
 			Assert.True(PhotonNetwork.inRoom);
 			Assert.Contains("[CancelButton]", TestGame.Screen());
+
+			// A pet that comes before its owner waits for it, is given to it once, and is let go.
+			FromPeer(NetworkEvents.SpawnCharacterEntity, new object[] { (int)TeamID.Enemy, "charPetWolf", new Vector3(30, 0, 30), 5002, (int)NetworkInfoType.SpawnPet, 5001 });
+			TestGame.Run("wait 0.6");
+			FromPeer(NetworkEvents.SpawnCharacterEntity, new object[] { (int)TeamID.Enemy, "charPlayer", new Vector3(30, 0, 30), 5001, -1, null });
+			TestGame.Run("wait 0.6");
+			Assert.Equal(EntityFactory.EntityDictionary[5002], EntityFactory.EntityDictionary[5001].Get<PetOwnerComponent>(ComponentType.PetOwnerComponent).PetEntity);
+			var output = new System.IO.StringWriter();
+			System.IO.TextWriter console = System.Console.Out;
+			System.Console.SetOut(output);
+			TestGame.Run("wait 1.1");
+			System.Console.SetOut(console);
+			Assert.DoesNotContain("SPAWN PET", output.ToString());
+
 			TestGame.Run("click CancelButton");
 			Assert.True(PhotonNetwork.offlineMode);
 			Assert.Contains("[Start]", TestGame.Screen());

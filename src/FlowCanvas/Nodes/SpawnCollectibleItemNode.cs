@@ -50,15 +50,17 @@ namespace FlowCanvas.Nodes
 
 			if (!string.IsNullOrEmpty(itemId.value))
 			{
-				// The result is used without a null check, unlike the character spawn.
 				entity = SpawnItem();
-				entity.transform.rotation = spawnRot.value;
-
-				// Zero or negative leaves the item's lifespan untouched.
-				if (lifeSpanSecs.value > 0)
+				if (entity != null)
 				{
-					var lifeSpanComp = entity.Get<LifeSpanComponent>(ComponentType.LifeSpanComponent);
-					lifeSpanComp.Setup(lifeSpanSecs.value);
+					entity.transform.rotation = spawnRot.value;
+
+					// Zero or negative leaves the item's lifespan untouched.
+					if (lifeSpanSecs.value > 0)
+					{
+						var lifeSpanComp = entity.Get<LifeSpanComponent>(ComponentType.LifeSpanComponent);
+						lifeSpanComp.Setup(lifeSpanSecs.value);
+					}
 				}
 			}
 

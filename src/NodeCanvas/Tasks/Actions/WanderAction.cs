@@ -98,9 +98,10 @@ namespace NodeCanvas.Tasks.Actions
             }
             else
             {
-                while ((wanderPoint - agent.transform.position).sqrMagnitude < minWanderDistance)
+                // The distance is drawn between min and max, so a min equal to max still ends.
+                while ((wanderPoint - agent.transform.position).sqrMagnitude < minWanderDistance * minWanderDistance)
                 {
-                    wanderPoint = Random.insideUnitSphere * maxWanderDistance + agent.transform.position;
+                    wanderPoint = Random.insideUnitSphere.normalized * Random.Range(minWanderDistance, maxWanderDistance) + agent.transform.position;
                 }
             }
 

@@ -55,6 +55,7 @@ namespace ParadoxNotion.Services.Actions
                         Vector3 direction = (resourceEntity.Position - thisEntity.Position).normalized;
                         direction.y = 0f;
                         Quaternion targetRotation = Quaternion.LookRotation(direction, Vector3.up);
+                        thisEntity.GO.transform.rotation = Quaternion.RotateTowards(thisEntity.GO.transform.rotation, targetRotation, 720f * dt);
                     }
                 }
             }

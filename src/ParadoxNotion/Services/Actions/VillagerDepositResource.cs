@@ -77,10 +77,17 @@ namespace ParadoxNotion.Services.Actions
         }
 
         /// <summary>
-        /// Advances at most one step per frame and ends with success on LastState.
+        /// Ends with failure once the entity is invalid. Otherwise advances at most one step per
+        /// frame and ends with success on LastState.
         /// </summary>
         protected override void OnUpdate()
         {
+            if (!EntityUtils.IsValid(this.blackboard.GetEntity()))
+            {
+                this.EndAction(false);
+                return;
+            }
+
             float dt = Time.deltaTime;
             this.actionTimer -= dt;
             if (this.actionTimer <= 0f && this.state != ResourceCollectionState.LastState)
