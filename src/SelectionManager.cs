@@ -474,7 +474,7 @@ public class SelectionManager : ManagerBase
         
         if (EntityUtils.IsValid(entity) && entity.IsSelectable() && entity.IsCharacter() && !entity.IsVillager())
         {
-            if (!excludePlayer || (excludePlayer && !entity.IsPlayer))
+            if (!excludePlayer || !entity.IsPlayer)
             {
                 if (EntityUtils.IsEntityOnScreen(entity))
                 {
