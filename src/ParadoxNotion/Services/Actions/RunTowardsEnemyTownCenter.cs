@@ -55,9 +55,7 @@ namespace ParadoxNotion.Services.Actions
                 if (EntityUtils.IsValid(townCenterEntity))
                 {
                     // Success does not depend on whether the target was accepted.
-                    if (EntityUtils.TrySetManualTargetIfValid(thisEntity, townCenterEntity))
-                    {
-                    }
+                    EntityUtils.TrySetManualTargetIfValid(thisEntity, townCenterEntity);
                 }
             }
 

@@ -20,12 +20,9 @@ namespace ParadoxNotion.Services.Actions
                 Entity playerEntity =
                     Context.Me.PlayerContextManager.GetPlayer(Context.Me.PlayerContextManager.LocalPlayerTeamId)
                         .PlayerManager.Player;
-                bool valid = EntityUtils.IsValid(playerEntity);
-                if (valid)
+                if (EntityUtils.IsValid(playerEntity))
                 {
-                    if (EntityUtils.TrySetManualTargetIfValid(playerManager.Player, playerEntity))
-                    {
-                    }
+                    EntityUtils.TrySetManualTargetIfValid(playerManager.Player, playerEntity);
                 }
             }
 

@@ -37,9 +37,7 @@ namespace ParadoxNotion.Services.Actions
 
                 if (EntityUtils.IsValid(townCenterEntity))
                 {
-                    if (EntityUtils.TrySetManualTargetIfValid(playerManager.Player, townCenterEntity))
-                    {
-                    }
+                    EntityUtils.TrySetManualTargetIfValid(playerManager.Player, townCenterEntity);
                 }
             }
 

@@ -88,8 +88,7 @@ namespace ParadoxNotion.Services.Actions
                 return;
             }
 
-            float dt = Time.deltaTime;
-            this.actionTimer -= dt;
+            this.actionTimer -= Time.deltaTime;
             if (this.actionTimer <= 0f && this.state != ResourceCollectionState.LastState)
             {
                 this.SwitchState(this.state + 1);
