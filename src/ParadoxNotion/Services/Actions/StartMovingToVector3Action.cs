@@ -17,8 +17,8 @@ namespace ParadoxNotion.Services.Actions
         /// </summary>
         protected override void OnExecute()
         {
-            Entity thatEntity = this.blackboard.GetEntity();
-            EntityUtils.SetDestination(thatEntity, this.finalPos.value);
+            Entity thisEntity = this.blackboard.GetEntity();
+            EntityUtils.SetDestination(thisEntity, this.finalPos.value);
             this.EndAction(true);
         }
     }

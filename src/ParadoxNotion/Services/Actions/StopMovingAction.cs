@@ -15,8 +15,8 @@ namespace ParadoxNotion.Services.Actions
         /// </summary>
         protected override void OnExecute()
         {
-            Entity thatEntity = this.blackboard.GetEntity();
-            EntityUtils.StopMoving(thatEntity);
+            Entity thisEntity = this.blackboard.GetEntity();
+            EntityUtils.StopMoving(thisEntity);
             this.EndAction(true);
         }
     }
