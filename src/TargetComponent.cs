@@ -221,15 +221,15 @@ public class TargetComponent : EntityComponentBase
 		{
 			return this.isTargetValidCache;
 		}
-		bool flag = true;
+		bool isValid = true;
 		if (!this.IsTargetValid(this.Target, true))
 		{
 			this.SetTarget(null);
-			flag = false;
+			isValid = false;
 		}
 		this.isTargetValidCacheSet = true;
-		this.isTargetValidCache = flag;
-		return flag;
+		this.isTargetValidCache = isValid;
+		return isValid;
 	}
 	public void FindTarget()
 	{
@@ -240,9 +240,9 @@ public class TargetComponent : EntityComponentBase
 		{
 			this.lastEntityListIndex = 0;
 		}
-		int num = Mathf.Min(this.lastEntityListIndex + this.numPerFrame, count);
+		int endIndex = Mathf.Min(this.lastEntityListIndex + this.numPerFrame, count);
 		int i;
-		for (i = this.lastEntityListIndex; i < num; i++)
+		for (i = this.lastEntityListIndex; i < endIndex; i++)
 		{
 			if (this.FindTarget(enemyTeams[i].EntityList))
 			{
@@ -285,7 +285,7 @@ public class TargetComponent : EntityComponentBase
 	{
 		Entity result = null;
 		// Starts at float.MaxValue so the first candidate in range always wins.
-		float num = 3.40282347E+38f;
+		float closestDistance = float.MaxValue;
 		for (int i = 0; i < enemyCharacterList.Count; i++)
 		{
 			Entity entity = enemyCharacterList[i];
@@ -296,10 +296,10 @@ public class TargetComponent : EntityComponentBase
 					if (this.IsTargetValid(entity, false))
 					{
 						float distance = this.GetDistance(entity);
-						if (distance < num)
+						if (distance < closestDistance)
 						{
 							result = entity;
-							num = distance;
+							closestDistance = distance;
 						}
 					}
 				}
