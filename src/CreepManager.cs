@@ -244,10 +244,10 @@ public class CreepManager : ManagerBase, ISaveable
             var mob = mobPoints[i];
             if (mob != null && mob.Entity != null && mob.amountToHealPerSec > 0)
             {
-                var ngin = mob.Entity;
-                if (EntityUtils.IsValid(ngin))
+                var entity = mob.Entity;
+                if (EntityUtils.IsValid(entity))
                 {
-                    var health = ngin.Get<HealthComponent>(ComponentType.HealthComponent);
+                    var health = entity.Get<HealthComponent>(ComponentType.HealthComponent);
                     if (health.CurHealth < health.MaxHealth)
                     {
                         health.Heal(mob.amountToHealPerSec);
@@ -327,11 +327,11 @@ public class CreepManager : ManagerBase, ISaveable
         {
             Context.Me.LevelManager.TryGetRandomSpawnPos(out spawnPos);
         }
-        var ngin = mob.isBuilding ?
+        var entity = mob.isBuilding ?
            Context.Me.SpawnManager.SpawnBuilding(mob.EntityTypeId, spawnPos, 0f, false, mob.TeamId) :
            Context.Me.SpawnManager.SpawnCharacter(mob.EntityTypeId, spawnPos, mob.TeamId);
 
-        mob.Entity = ngin;
+        mob.Entity = entity;
 
         CheckRelationships(mob);
     }
@@ -357,10 +357,10 @@ public class CreepManager : ManagerBase, ISaveable
         }
         else if (mob.shouldFollowLeader)
         {
-            var ngin = mob.Entity;
-            if (ngin.Has<StanceComponent>(ComponentType.StanceComponent))
+            var entity = mob.Entity;
+            if (entity.Has<StanceComponent>(ComponentType.StanceComponent))
             {
-                var stance = ngin.Get<StanceComponent>(ComponentType.StanceComponent);
+                var stance = entity.Get<StanceComponent>(ComponentType.StanceComponent);
                 stance.SetStance(StanceType.FollowTeamLeader);
             }
         }

@@ -656,8 +656,7 @@ public class ScreenGameHUDController : ScreenControllerBase
 
             case EventId.PlayerCharacterRevived:
             {
-                int num = args.IntValue;
-                ReviveCharacter(num);
+                ReviveCharacter(args.IntValue);
                 break;
             }
 
@@ -809,8 +808,7 @@ public class ScreenGameHUDController : ScreenControllerBase
 
             case EventId.PlayerCharacterDied:
             {
-                int num = args.IntValue;
-                DisableCharacter(num);
+                DisableCharacter(args.IntValue);
                 break;
             }
 
@@ -943,19 +941,19 @@ public class ScreenGameHUDController : ScreenControllerBase
         }
     }
 
-    void DisableCharacter(int num)
+    void DisableCharacter(int characterIndex)
     {
-        // num is zero-based and limited to 0..2 by the three-slot array, while the image names are
-        // one-based, so slot 0 maps to "ImageCharacter1".
-        disabledCharacterButtons[num] = true;
-        imageDictionary["ImageCharacter" + (num + 1)].CrossFadeAlpha(0.1f, ALPHA_DURATION, true);
+        // characterIndex is zero-based and limited to 0..2 by the three-slot array, while the image
+        // names are one-based, so slot 0 maps to "ImageCharacter1".
+        disabledCharacterButtons[characterIndex] = true;
+        imageDictionary["ImageCharacter" + (characterIndex + 1)].CrossFadeAlpha(0.1f, ALPHA_DURATION, true);
     }
 
-    void ReviveCharacter(int num)
+    void ReviveCharacter(int characterIndex)
     {
-        disabledCharacterButtons[num] = false;
+        disabledCharacterButtons[characterIndex] = false;
         // A revived character returns to the unselected alpha rather than full opacity.
-        imageDictionary["ImageCharacter" + (num + 1)].CrossFadeAlpha(UNSELECTED_ALPHA, ALPHA_DURATION, true);
+        imageDictionary["ImageCharacter" + (characterIndex + 1)].CrossFadeAlpha(UNSELECTED_ALPHA, ALPHA_DURATION, true);
     }
 
     void OnResetClicked()

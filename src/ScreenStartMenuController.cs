@@ -76,12 +76,12 @@ public class ScreenStartMenuController : ScreenControllerBase
 
 	private void OnTwitterButton()
 	{
-		string text = "https://twitter.com/example_studio";
+		string url = "https://twitter.com/example_studio";
 		if (Application.platform == RuntimePlatform.IPhonePlayer)
 		{
-			text = "twitter:///user?screen_name=example_studio";
+			url = "twitter:///user?screen_name=example_studio";
 		}
-		Application.OpenURL(text);
+		Application.OpenURL(url);
 	}
 
 	private void OnWegamerIconButton()

@@ -106,17 +106,17 @@ public class TeamComponent : EntityComponentBase
 		}
 		if (null != this.ClosestAttackedTeammate && null != this.ClosestTeammateAttacker)
 		{
-			float sqrMagnitude = (this.ClosestAttackedTeammate.Position - base.Entity.Position).sqrMagnitude;
-			float sqrMagnitude2 = (teammate.Position - base.Entity.Position).sqrMagnitude;
-			bool flag = true;
+			float currentDistSq = (this.ClosestAttackedTeammate.Position - base.Entity.Position).sqrMagnitude;
+			float newDistSq = (teammate.Position - base.Entity.Position).sqrMagnitude;
+			bool compareDistances = true;
 			// A non-building teammate under attack takes over from a building, whatever the
 			// distances.
 			if (EntityUtils.IsBuilding(this.ClosestAttackedTeammate) && !EntityUtils.IsBuilding(teammate))
 			{
-				flag = false;
+				compareDistances = false;
 			}
 			// Otherwise the nearer victim wins; on equal distance the old one stays.
-			if (flag && sqrMagnitude <= sqrMagnitude2)
+			if (compareDistances && currentDistSq <= newDistSq)
 			{
 				return;
 			}
@@ -138,15 +138,15 @@ public class TeamComponent : EntityComponentBase
 		{
 			return false;
 		}
-		float num = DebugEngine.Instance.closestTeammateAttackerVisionMultiplier;
+		float visionMultiplier = DebugEngine.Instance.closestTeammateAttackerVisionMultiplier;
 		if (EntityUtils.IsBuilding(this.ClosestAttackedTeammate))
 		{
 			// Attackers of buildings are answered from one extra vision range further away; e.g. a
 			// multiplier of 2 with vision 7 gives 21 instead of 14.
-			num += 1f;
+			visionMultiplier += 1f;
 		}
 		float visionRange = base.Entity.Get<TargetComponent>(ComponentType.TargetComponent).VisionRange;
-		float magnitude = (base.Entity.Position - this.ClosestTeammateAttacker.Position).magnitude;
-		return magnitude <= visionRange * num;
+		float distance = (base.Entity.Position - this.ClosestTeammateAttacker.Position).magnitude;
+		return distance <= visionRange * visionMultiplier;
 	}
 }

@@ -16,21 +16,21 @@ public class TurretComponent : EntityComponentBase
 	}
 	public override void DoUpdate(float dt)
 	{
-		Entity entity = null;
-		if (EntityUtils.GetValidTarget(base.Entity, ref entity))
+		Entity target = null;
+		if (EntityUtils.GetValidTarget(base.Entity, ref target))
 		{
 			WeaponComponent weaponComponent = base.Entity.Get<WeaponComponent>(ComponentType.WeaponComponent);
-			if (weaponComponent.IsInWeaponRange(entity.Position))
+			if (weaponComponent.IsInWeaponRange(target.Position))
 			{
-				Vector3 normalized = (entity.Position - base.Entity.Position).normalized;
-				Quaternion quaternion = Quaternion.LookRotation(normalized, Vector3.up);
-				Vector3 eulerAngles = quaternion.eulerAngles;
+				Vector3 direction = (target.Position - base.Entity.Position).normalized;
+				Quaternion targetRotation = Quaternion.LookRotation(direction, Vector3.up);
+				Vector3 eulerAngles = targetRotation.eulerAngles;
 				// Pitch and roll are zeroed so the turret only turns around the vertical axis.
 				eulerAngles.x = (eulerAngles.z = 0f);
-				quaternion = Quaternion.Euler(eulerAngles);
+				targetRotation = Quaternion.Euler(eulerAngles);
 				GameObject rotatingGOForWeapon = EntityUtils.GetRotatingGOForWeapon(base.Entity);
 				// Turn speed is capped at 180 degrees per second.
-				rotatingGOForWeapon.transform.rotation = Quaternion.RotateTowards(rotatingGOForWeapon.transform.rotation, quaternion, 180f * dt);
+				rotatingGOForWeapon.transform.rotation = Quaternion.RotateTowards(rotatingGOForWeapon.transform.rotation, targetRotation, 180f * dt);
 			}
 		}
 	}

@@ -41,16 +41,16 @@ public class VFXComponent : EntityComponentBase
 	}
 	public void Setup(string uid)
 	{
-		VfxVO vO = BaseVO.GetVO<VfxVO>(uid);
+		VfxVO vfxVO = BaseVO.GetVO<VfxVO>(uid);
 		// The prefab is built once and reused when Setup is called again, for example when the
 		// entity is reused.
 		if (null == this.ViewGO)
 		{
-			GameObject prefab = Context.Me.AssetManager.GetPrefab("Prefabs/VFX/", vO.Prefab);
+			GameObject prefab = Context.Me.AssetManager.GetPrefab("Prefabs/VFX/", vfxVO.Prefab);
 			this.ViewGO = UnityEngine.Object.Instantiate<GameObject>(prefab);
-			this.ViewGO.name = vO.Id;
+			this.ViewGO.name = vfxVO.Id;
 		}
-		this.LifeDuration = vO.Duration;
+		this.LifeDuration = vfxVO.Duration;
 		// Re-parented on every Setup so the effect follows its current entity at zero local
 		// offset.
 		this.ViewGO.transform.parent = base.Entity.GO.transform;

@@ -129,10 +129,10 @@ public class ViewComponent : EntityComponentBase
 
     private void EnableCharacterCollider(bool enable)
     {
-        CapsuleCollider component = (this.ViewGO != null) ? this.ViewGO.GetComponent<CapsuleCollider>() : null;
-        if (this.ViewGO != null && component != null)
+        CapsuleCollider capsuleCollider = (this.ViewGO != null) ? this.ViewGO.GetComponent<CapsuleCollider>() : null;
+        if (this.ViewGO != null && capsuleCollider != null)
         {
-            component.enabled = enable;
+            capsuleCollider.enabled = enable;
         }
     }
 
