@@ -62,7 +62,7 @@ public class ResearchComponent : EntityComponentBase
 		{
 			// Level 0 still yields one buff step; e.g. BuffValue 5 gives 5 at levels 0 and 1, and
 			// 15 at level 3.
-			return this.BuffValue * (float)Mathf.Max(1, this.ResearchLevel);
+			return this.BuffValue * Mathf.Max(1, this.ResearchLevel);
 		}
 	}
 	public bool HasResearchStarted
@@ -97,8 +97,8 @@ public class ResearchComponent : EntityComponentBase
 		{
 			// A zero duration is replaced by 0.01 to avoid dividing by zero; Abs keeps a negative
 			// duration from flipping the sign.
-			float num = (this.ResearchTime != 0f) ? this.ResearchTime : 0.01f;
-			return this.ResearchTimer / Mathf.Abs(num);
+			float duration = (this.ResearchTime != 0f) ? this.ResearchTime : 0.01f;
+			return this.ResearchTimer / Mathf.Abs(duration);
 		}
 	}
 	public float ResearchTimer
@@ -144,10 +144,10 @@ public class ResearchComponent : EntityComponentBase
 		{
 			// The effect object is looked up by name each time; if the model lacks it, nothing
 			// happens.
-			GameObject gameObject = Utils.FindGameObject(base.Entity.GO, "Vfx_ActiveStatue");
-			if (null != gameObject)
+			GameObject vfxGO = Utils.FindGameObject(base.Entity.GO, "Vfx_ActiveStatue");
+			if (null != vfxGO)
 			{
-				gameObject.SetActive(this.IsResearchComplete);
+				vfxGO.SetActive(this.IsResearchComplete);
 			}
 		}
 	}
@@ -158,17 +158,17 @@ public class ResearchComponent : EntityComponentBase
 	public void SetResearchId(string researchId)
 	{
 		this.ResearchId = researchId;
-		ResearchVO vO = BaseVO.GetVO<ResearchVO>(researchId);
-		if (vO != null)
+		ResearchVO researchVO = BaseVO.GetVO<ResearchVO>(researchId);
+		if (researchVO != null)
 		{
 			// Enum.Parse throws if the data's type string names no ResearchType member.
-			ResearchType researchType = (ResearchType)Enum.Parse(typeof(ResearchType), vO.ResearchType);
+			ResearchType researchType = (ResearchType)Enum.Parse(typeof(ResearchType), researchVO.ResearchType);
 			this.ResearchType = researchType;
-			this.ResearchTime = vO.Duration;
-			this.Title = LocalizationManager.Instance.GetString(vO.Title);
-			this.Description = LocalizationManager.Instance.GetString(vO.Description);
-			this.ResearchCostId = vO.CostId;
-			this.BuffValue = vO.Value;
+			this.ResearchTime = researchVO.Duration;
+			this.Title = LocalizationManager.Instance.GetString(researchVO.Title);
+			this.Description = LocalizationManager.Instance.GetString(researchVO.Description);
+			this.ResearchCostId = researchVO.CostId;
+			this.BuffValue = researchVO.Value;
 			// Sent only when data was found; an unknown id still sets ResearchId but leaves the
 			// other fields unchanged.
 			Context.Me.EventManager.SendEvent(EventId.StatueResearchIdSet, this.ResearchId);
@@ -186,7 +186,7 @@ public class ResearchComponent : EntityComponentBase
 		}
 		// The cost is only spent here; if it cannot be paid, the research does not start and the
 		// timer keeps its old value.
-		if (Context.Me.PlayerContextManager.GetPlayer(base.Entity.TeamId).ResourceManager.TryConsumingCost(this.ResearchCostId, (Entity)null))
+		if (Context.Me.PlayerContextManager.GetPlayer(base.Entity.TeamId).ResourceManager.TryConsumingCost(this.ResearchCostId, null))
 		{
 			this.HasResearchStarted = true;
 			this.ResearchTimer = 0f;

@@ -158,11 +158,11 @@ public class ScreenHealthBarController : ScreenControllerBase
 		}
 		else if (healthbarPool.Count <= 0)
 		{
-			GameObject gameObject = (GameObject)Object.Instantiate(prefab);
-			gameObject.transform.SetParent(containerGO.transform, false);
-			Image barImage = Utils.FindGameObject(gameObject, "Bar").GetComponent<Image>();
+			GameObject healthBarGO = Object.Instantiate(prefab);
+			healthBarGO.transform.SetParent(containerGO.transform, false);
+			Image barImage = Utils.FindGameObject(healthBarGO, "Bar").GetComponent<Image>();
 			entityHealthbarWrapper = new EntityHealthbarWrapper();
-			entityHealthbarWrapper.HealthBarGO = gameObject;
+			entityHealthbarWrapper.HealthBarGO = healthBarGO;
 			entityHealthbarWrapper.HealthBarImage = barImage;
 		}
 		else
