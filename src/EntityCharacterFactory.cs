@@ -110,14 +110,14 @@ public class EntityCharacterFactory : EntityFactory
         float maxAttack = (!Context.Me.GameplayManager.IsDifficultyHard()) ? DebugEngine.Instance.enemyMaxAttack : DebugEngine.Instance.enemyMaxAttackHard;
         if (maxAttack > 0f)
         {
-            maxAttack = Mathf.Max(maxAttack, (float)row.Attack);
+            maxAttack = Mathf.Max(maxAttack, row.Attack);
             attack = Mathf.Min(attack, maxAttack);
         }
         health += DebugEngine.Instance.enemyHealthIncrease;
         float maxHealth = (!Context.Me.GameplayManager.IsDifficultyHard()) ? DebugEngine.Instance.enemyMaxHealth : DebugEngine.Instance.enemyMaxHealthHard;
         if (maxHealth > 0f)
         {
-            maxHealth = Mathf.Max(maxHealth, (float)row.Health);
+            maxHealth = Mathf.Max(maxHealth, row.Health);
             health = Mathf.Min(health, maxHealth);
         }
         return attack;

@@ -35,7 +35,7 @@ public class ItemCollectibleManager : ManagerBase, ISaveable
 		{
 			item.Num++;
 			ApplyHeldItemBuffs();
-			Context.Me.EventManager.SendEvent(EventId.CollectibleItemCollected, (object)item);
+			Context.Me.EventManager.SendEvent(EventId.CollectibleItemCollected, item);
 		}
 	}
 
@@ -61,7 +61,7 @@ public class ItemCollectibleManager : ManagerBase, ISaveable
 			Hero.Get<HealthComponent>(ComponentType.HealthComponent).Heal(vo.BuffValue);
 		}
 		ApplyHeldItemBuffs();
-		Context.Me.EventManager.SendEvent(EventId.CollectibleItemConsumedDiscarded, (object)item);
+		Context.Me.EventManager.SendEvent(EventId.CollectibleItemConsumedDiscarded, item);
 	}
 
 	public override void RegisterEvents()
@@ -117,7 +117,7 @@ public class ItemCollectibleManager : ManagerBase, ISaveable
 			CollectibleItem item = new CollectibleItem(vo);
 			item.Num = reader.Read<int>();
 			items.Add(vo.Id, item);
-			Context.Me.EventManager.SendEvent(EventId.CollectibleItemCollected, (object)item);
+			Context.Me.EventManager.SendEvent(EventId.CollectibleItemCollected, item);
 		}
 		ApplyHeldItemBuffs();
 	}
