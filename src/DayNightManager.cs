@@ -300,7 +300,7 @@ public class DayNightManager : ManagerBase, ISaveable, IPrefsSaveable
 
         // Moves 5% of the way to the target each frame, so intensity changes ease in and depend on
         // frame rate.
-        currentSunIntensity = Mathf.Lerp(currentSunIntensity, sunInitialIntensity * intensity, END_OF_DAWN);
+        currentSunIntensity = Mathf.Lerp(currentSunIntensity, sunInitialIntensity * intensity, 0.05f);
         sunLight.intensity = currentSunIntensity;
     }
 
