@@ -380,7 +380,10 @@ public class ScreenGameHUDController : ScreenControllerBase
         SetImageFillAmount("ShipProgressBar", normalizedProgress);
     }
 
-    void ShowSelectedEntityButtons()
+    /// <summary>
+    /// Whether the settings offer the view toggle at all; the button also needs a selection.
+    /// </summary>
+    public bool IsViewToggleOffered()
     {
         bool onMobile = Utils.IsMobilePlatform();
         bool showViewToggle =
@@ -389,12 +392,17 @@ public class ScreenGameHUDController : ScreenControllerBase
                 !onMobile &&
                 DebugEngine.Instance.showToggleViewButtonOnNonMobilePlatform);
 
+        return showViewToggle && DebugEngine.Instance.show3rdPersonControls && !Context.Me.GameplayManager.GameModeObject.IsMultiplayerMode();
+    }
+
+    void ShowSelectedEntityButtons()
+    {
         Entity selectedEntity = Context.Me.SelectionManager.SelectedEntity;
         bool isSelectedEntityValid = EntityUtils.IsValid(selectedEntity);
         bool isSelectedEntityUnit = isSelectedEntityValid && !EntityUtils.IsPlayer(selectedEntity) && !EntityUtils.IsVillager(selectedEntity);
 
         // ui
-        ShowButton("PlayerViewToggle", isSelectedEntityValid && showViewToggle && DebugEngine.Instance.show3rdPersonControls && !Context.Me.GameplayManager.GameModeObject.IsMultiplayerMode());
+        ShowButton("PlayerViewToggle", isSelectedEntityValid && IsViewToggleOffered());
         ShowButton("SpecialAttackButton", DebugEngine.Instance.showHealButton && isSelectedEntityValid);
         // Stance options also show when only a secondary selection exists, in which case its first
         // entity decides the toggle state.

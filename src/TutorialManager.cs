@@ -77,7 +77,7 @@ public class TutorialManager : ManagerBase, ISaveable
 	{
 		HideStep();
 		step++;
-		if (step == Step.ToggleView && !IsViewToggleOffered())
+		if (step == Step.ToggleView && !Context.Me.GameHUD.IsViewToggleOffered())
 		{
 			step++;
 		}
@@ -86,15 +86,6 @@ public class TutorialManager : ManagerBase, ISaveable
 			ES2.Save(true, Utils.GetPrefTag(DONE_PREF));
 		}
 		ShowStep();
-	}
-
-	/// <summary>
-	/// The HUD offers the view toggle only under these settings.
-	/// </summary>
-	private bool IsViewToggleOffered()
-	{
-		return (Utils.IsMobilePlatform() || DebugEngine.Instance.showToggleViewButtonOnNonMobilePlatform) &&
-			DebugEngine.Instance.show3rdPersonControls && !Context.Me.GameplayManager.GameModeObject.IsMultiplayerMode();
 	}
 
 	private void ShowStep()
